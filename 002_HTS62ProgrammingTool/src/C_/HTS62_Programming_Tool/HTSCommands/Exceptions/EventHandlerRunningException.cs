@@ -1,0 +1,11 @@
+using System;
+
+namespace HTS62_Programming_Tool.HTSCommands.Exceptions
+{
+    class EventHandlerRunningException : Exception
+    {
+        public EventHandlerRunningException() : base()
+        {
+        }
+    }
+}

@@ -1,0 +1,24 @@
+using HTS62_Programming_Tool.Network;
+using HTS62_Programming_Tool.Properties;
+using Provider.ProtocolUtilities;
+using Provider.ProtocolUtilities.Frames;
+using System;
+
+namespace HTS62_Programming_Tool
+{
+    class SetDateTimeCommand : IHTSCommand
+    {
+        public void Execute(TCPController tcpController)
+        {
+
+            DateTime current = DateTime.Now;
+            string request = "setdate " + current.Day.ToString() + " " + current.Month.ToString() + " " + current.Year.ToString() + "\r";
+            tcpController.SendAndWait(request, TCPController.COMMAND_EXECUTION_TIMEOUT);
+
+            current = DateTime.Now;
+            request = "settime " + current.Hour.ToString() + " " + current.Minute.ToString() + " " + current.Second.ToString() + "\r";
+            tcpController.SendAndWait(request, TCPController.COMMAND_EXECUTION_TIMEOUT);   
+       
+        }
+    }
+}

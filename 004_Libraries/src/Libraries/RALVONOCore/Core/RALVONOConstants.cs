@@ -1,0 +1,39 @@
+namespace RALVONOCore
+{
+	/// <summary>
+	/// These are the different event groups.
+	/// </summary>
+	public enum E_SYSTEM_EVENT_GROUP
+	{
+		SEG_INVALID = 0x00,
+		SEG_MANUAL_SOCIAL_ALARM = 0x01,
+		SEG_AUTOMATIC_SOCIAL_ALARM = 0x02,
+		SEG_TECHNICAL_SOCIAL_ALARM = 0x03,
+		SEG_PHONE_CALL_IN = 0x04,
+		SEG_COMBINED_ALARM = 0x05,
+		SEG_MOBSEC_ALARM = 0x06,
+		SEG_MOBSEC_CALL_RELATED = 0x07,
+		SEG_CALL_RELATED = 0x0a,
+		SEG_PROTOCOLL_SPECIFIC = 0x14,
+		SEG_PHONE_CALL_OUT = 0x28,
+		SEG_DATA_CALL_OUT = 0x32,
+		SEG_SYSTEM_REMINDERS = 0x3c,
+		SEG_SYSTEM_ERRORS = 0x46,
+		SEG_SYSTEM_ALERTS = 0x50,
+		SEG_DATA_ADMINISTRATION = 0x5a,
+		SEG_LOG_IN_AND_OUT = 0x64,
+		SEG_CALL_RELATED_ERROR = 0x6E
+	}
+
+	/// <summary>
+	/// A set of system events belong to this each event group.
+	/// </summary>
+	public enum E_SYSTEM_EVENT_TYPE
+	{
+		SET_INVALID = 0,
+		SET_SYSTEM_EVENT = 1,
+		SET_INCOMING_EVENT = 2,
+		SET_OUTGOING_EVENT = 3,
+		SET_HISTORY_INFORMATION = 4
+	}
+}

@@ -1,0 +1,9 @@
+namespace ProtocolUtilities.common
+{
+	public interface ProtocolTool
+	{
+		void DefineType(int step, int subStep, int type);
+
+		void Add(int step, int subStep, string value);
+	}
+}
