@@ -19,7 +19,7 @@ namespace HTS62_Programming_Tool
         {
             try
             {
-                string[] line = File.ReadAllLines(Common.Tools.GetDataDirectory() + @"Discovery.dat");
+                string[] line = File.ReadAllLines(Tools.GetDataDirectory() + @"Discovery.dat");
                 foreach (string str in line)
                 {
                     string[] conf = str.Split(';');
@@ -95,7 +95,7 @@ namespace HTS62_Programming_Tool
             byte _cmi = 0;
             foreach (byte eachCmi in m_discovery.Keys)
             {
-                if (File.Exists(Common.Tools.GetDataDirectory() + "CMI" + eachCmi.ToString("00") + ".dat") && eachCmi > _cmi)
+                if (File.Exists(Tools.GetDataDirectory() + "CMI" + eachCmi.ToString("00") + ".dat") && eachCmi > _cmi)
                     _cmi = eachCmi;
             }
             return _cmi;

@@ -43,8 +43,8 @@ namespace HTS62_Programming_Tool
         private void InitCarephoneData(byte cmi)
         {
             m_carephoneName = GetCarephoneNameFromCMI(cmi);
-            m_fileName = Common.Tools.GetDataDirectory() + @"CMI" + cmi.ToString("00") + ".dat";
-            m_tabDataFile = Common.Tools.GetDataDirectory() + @"CMI" + cmi.ToString("00") + " tabs.dat";
+            m_fileName = Tools.GetDataDirectory() + @"CMI" + cmi.ToString("00") + ".dat";
+            m_tabDataFile = Tools.GetDataDirectory() + @"CMI" + cmi.ToString("00") + " tabs.dat";
         }
 
         private static String GetCarephoneNameFromCMI(byte cmi)

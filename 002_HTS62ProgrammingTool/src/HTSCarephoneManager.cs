@@ -38,7 +38,7 @@ namespace HTS62_Programming_Tool
         public static List<HTSCarephone> GetAvailableCarephones()
         {
             List<HTSCarephone> carephones = new List<HTSCarephone>();
-            List<string> files = new List<string>(Directory.GetFiles(Common.Tools.GetDataDirectory(), "*.dat"));
+            List<string> files = new List<string>(Directory.GetFiles(Tools.GetDataDirectory(), "*.dat"));
             files.Reverse();
             foreach (string file in files)
             {

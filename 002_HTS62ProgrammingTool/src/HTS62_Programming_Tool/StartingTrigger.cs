@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using HTS62_Programming_Tool.Network;
-using CarephoneRepository;
+using static HTS62_Programming_Tool.CarephoneRepository;
 using HTS62_Programming_Tool.HTSCommands;
 
 namespace HTS62_Programming_Tool

@@ -1,7 +1,5 @@
 using HTS62_Programming_Tool.Network;
 using HTS62_Programming_Tool.Properties;
-using Provider.ProtocolUtilities;
-using Provider.ProtocolUtilities.Frames;
 using System;
 
 namespace HTS62_Programming_Tool
@@ -13,11 +11,11 @@ namespace HTS62_Programming_Tool
 
             DateTime current = DateTime.Now;
             string request = "setdate " + current.Day.ToString() + " " + current.Month.ToString() + " " + current.Year.ToString() + "\r";
-            tcpController.SendAndWait(request, TCPController.COMMAND_EXECUTION_TIMEOUT);
+            tcpController.SendAndWait(request, HTSCommand.COMMAND_EXECUTION_TIMEOUT);
 
             current = DateTime.Now;
             request = "settime " + current.Hour.ToString() + " " + current.Minute.ToString() + " " + current.Second.ToString() + "\r";
-            tcpController.SendAndWait(request, TCPController.COMMAND_EXECUTION_TIMEOUT);   
+            tcpController.SendAndWait(request, HTSCommand.COMMAND_EXECUTION_TIMEOUT);   
        
         }
     }

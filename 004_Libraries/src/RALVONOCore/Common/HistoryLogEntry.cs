@@ -972,5 +972,6 @@ namespace RALVONOCore
         SEC_EXTERNAL_APPLICATION_LAUNCHED = 51000, //§ External Application Launched
         SEC_LOCATION_SERVICE_CALL = 51001, //§ Service Call to GPS page
         SEC_LOCATION_PAGE_REFRESHED_FOR_NEW_POS = 51002, //§ Page refreshed after new position fetched from LMMobileBackend
+        LOC_MULTIPLE_LOC = 51003, //§ Multiple locations (Multi IP simulator test call)
     }
 }

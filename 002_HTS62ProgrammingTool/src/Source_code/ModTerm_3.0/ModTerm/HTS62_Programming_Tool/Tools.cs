@@ -65,7 +65,7 @@ namespace HTS62_Programming_Tool
 
         public static string GetDataDirectory()
         {
-            return AppDomain.CurrentDomain.BaseDirectory + "\\data\\";
+            return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data") + Path.DirectorySeparatorChar;
         }
     }
 }
