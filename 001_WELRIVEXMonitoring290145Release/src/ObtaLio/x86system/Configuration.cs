@@ -125,7 +125,7 @@ namespace Common
         {
             m_xmlRoot = masterApplicationName;
             m_fileName = fileName;
-            m_XMLFilePath = AppDomain.CurrentDomain.BaseDirectory + "\\" + m_fileName;
+            m_XMLFilePath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, m_fileName);
         }
 
         public void SetPath(string fileName)

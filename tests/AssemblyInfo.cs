@@ -1,0 +1,4 @@
+using Xunit;
+
+// the tests share CTIConfiguration's file and the current directory
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
