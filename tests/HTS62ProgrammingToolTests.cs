@@ -1,0 +1,192 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using HTS62_Programming_Tool;
+using HTS62_Programming_Tool.controls;
+using HTS62_Programming_Tool.Print;
+using ProtocolUtilities.RB2000;
+using Xunit;
+
+namespace CarePhone.Tests
+{
+    public class HTS62ProgrammingToolTests : IDisposable
+    {
+        private readonly string m_directory = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+        private static string DataDirectory { get { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data"); } }
+
+        public HTS62ProgrammingToolTests()
+        {
+            Directory.CreateDirectory(m_directory);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(m_directory, true);
+        }
+
+        // a .hts file as the device and the tool write it: RB2000 frames, CMI record first
+        private string WriteHtsFile(string name, string phoneNumber, string transmitter)
+        {
+            RB2000Formater formater = new RB2000Formater(38, true);
+            formater.DefineType(1, 0, (int)RB2000DeviceDriverEnum.StepType.ST002_PhoneNumer);
+            formater.Add(1, 0, phoneNumber);
+            formater.DefineType(11, 0, (int)RB2000DeviceDriverEnum.StepType.ST005_BitField);
+            formater.Add(11, 0, "21");
+            formater.DefineType(90, 0, (int)RB2000DeviceDriverEnum.StepType.ST006_FufiCode);
+            formater.Add(90, 0, transmitter);
+            string path = Path.Combine(m_directory, name);
+            File.WriteAllLines(path, formater.ToRB2000());
+            return path;
+        }
+
+        private static IEnumerable<HTSProgrammingField> Fields(Control parent)
+        {
+            return parent.Controls.Cast<Control>().SelectMany(c => (c is HTSProgrammingField ? new[] { (HTSProgrammingField)c } : Enumerable.Empty<HTSProgrammingField>()).Concat(Fields(c)));
+        }
+
+        private static string FieldValue(Form form, int step)
+        {
+            return Fields(form).Single(f => f.Step.m_step == step && f.Step.m_subStep == 0).Value;
+        }
+
+        [Fact]
+        public void MainWindowOpensAFileAndShowsItsValues()
+        {
+            string file = WriteHtsFile("opened.hts", "0301234567#", "12345678");
+            using (MainForm form = new MainForm())
+            {
+                form.LoadFile(file);
+
+                Assert.Equal("0301234567#", FieldValue(form, 1));
+                Assert.Equal("12345678", FieldValue(form, 90));
+                Assert.Equal("3", FieldValue(form, 30));
+                Assert.EndsWith("opened.hts", form.Text);
+            }
+        }
+
+        [Fact]
+        public void SavedFileIsReadBack()
+        {
+            HTSCarephoneManager manager = new HTSCarephoneManager(new HTSCarephone(38), "2057");
+            manager.OpenFile(WriteHtsFile("first.hts", "0301234567#", "12345678"));
+            HTSSettings settings = manager.Settings;
+            string saved = Path.Combine(m_directory, "saved.hts");
+            manager.SaveFile(saved);
+
+            HTSCarephoneManager reopened = new HTSCarephoneManager(new HTSCarephone(38), "1031");
+            reopened.OpenFile(saved);
+
+            Assert.Equal(38, HTSSettings.GetCMIFromFile(saved));
+            Assert.Equal("68 05 05 68 08 04 01 85 26 B8 16", File.ReadLines(saved).First());
+            foreach (int step in new[] { 1, 11, 20, 30, 90, 91 })
+            {
+                Assert.Equal(manager.GetValue(step, 0), reopened.GetValue(step, 0));
+            }
+            Assert.Equal("21", reopened.GetValue(11, 0));
+        }
+
+        [Fact]
+        public void CsvExportHoldsEveryStepWithItsValues()
+        {
+            HTSCarephoneManager manager = new HTSCarephoneManager(new HTSCarephone(38), "2057");
+            manager.OpenFile(WriteHtsFile("export.hts", "0301234567#", "12345678"));
+            string csv = Path.Combine(m_directory, "export.csv");
+
+            Assert.True(CSVExport.ExportSettingsToCSV(csv, new List<string> { "Step", "Type", "Value" }, new StepPrintDetailList(manager)));
+
+            string[] lines = File.ReadAllLines(csv);
+            Assert.Equal("Step;Type;Value", lines[0]);
+            Assert.Equal("11;EXP;1 3 5", lines.Single(l => l.StartsWith("11;")).TrimEnd(';'));
+            Assert.Equal("1;;0301234567#", lines.Single(l => l.StartsWith("1;")).TrimEnd(';'));
+            Assert.Equal("30;LIST;3", lines.Single(l => l.StartsWith("30;")).TrimEnd(';'));
+            Assert.Equal(new[] { "Medium" }, new StepPrintDetailList(manager).Steps.Single(s => s.Number == 30).ValuesToStringArray());
+            Assert.Equal(15, lines.Length);
+        }
+
+        [Fact]
+        public void SecondStartHandsItsFileToTheRunningWindow()
+        {
+            string first = WriteHtsFile("first.hts", "01", "111111");
+            string second = WriteHtsFile("second.hts", "02", "222222");
+            SingleInstanceController running = new SingleInstanceController();
+            Thread ui = new Thread(() => running.Run(new[] { first }));
+            ui.SetApartmentState(ApartmentState.STA);
+            ui.Start();
+            try
+            {
+                Form form = running.GetType().GetProperty("MainForm").GetValue(running) as Form;
+                SpinWait.SpinUntil(() => form.IsHandleCreated && form.Visible, 20000);
+                Assert.Equal("01", (string)form.Invoke(new Func<string>(() => FieldValue(form, 1))));
+
+                new SingleInstanceController().Run(new[] { second });
+
+                Assert.True(SpinWait.SpinUntil(() => ((string)form.Invoke(new Func<string>(() => form.Text))).EndsWith("second.hts"), 20000));
+                Assert.Equal("02", (string)form.Invoke(new Func<string>(() => FieldValue(form, 1))));
+                form.Invoke(new MethodInvoker(form.Close));
+            }
+            finally
+            {
+                Assert.True(ui.Join(20000));
+            }
+        }
+
+        [Fact]
+        public void TranslationOfAKeyOrEmpty()
+        {
+            Assert.Equal("Device busy", MainForm.GetTranslation("DeviceBusy"));
+            Assert.Equal(string.Empty, MainForm.GetTranslation("NoSuchKey"));
+        }
+
+        [Fact]
+        public void ParametersFallBackToEnglish()
+        {
+            HTSRepository french = new HTSRepository(new HTSCarephone(38), "1036");
+            HTSRepository german = new HTSRepository(new HTSCarephone(38), "1031");
+
+            Assert.Equal(new[] { 2057, 1031 }, french.GetAvilablesLanguages());
+            Assert.Equal("Speaker volume", french.GetSteps().Single(s => s.m_step == 30).m_label);
+            Assert.Equal("Lautstärke", german.GetSteps().Single(s => s.m_step == 30).m_label);
+            Assert.Equal("Funksender", german.GetTabs()[3]);
+        }
+
+        [Fact]
+        public void TabsFollowTheDatabaseOrderBeforeCmi32AndStepsTheirPosition()
+        {
+            string tabs = Path.Combine(DataDirectory, "CMI12 tabs.dat");
+            string steps = Path.Combine(DataDirectory, "CMI12.dat");
+            File.WriteAllLines(tabs, Enumerable.Range(1, 7).Select(i => i + ";Tab " + i + ";2057"));
+            File.WriteAllLines(steps, new[] { "5;0;;1;;Five;1;2;NULL;2057;", "4;0;;1;;Four;1;1;NULL;2057;", "6;0;;1;;Six;1;1;NULL;2057;" });
+            try
+            {
+                HTSRepository repository = new HTSRepository(new HTSCarephone(12), "2057");
+                Assert.Equal(new[] { 1, 4, 2, 5, 7, 3, 6 }, repository.GetTabs().Keys);
+                Assert.Equal(new[] { 6, 4, 5 }, repository.GetStepsForTab(1).Select(s => s.m_step));
+                Assert.Equal(new[] { 1, 2, 3 }, new HTSRepository(new HTSCarephone(38), "2057").GetTabs().Keys);
+            }
+            finally
+            {
+                File.Delete(tabs);
+                File.Delete(steps);
+            }
+        }
+
+        [Fact]
+        public void DuplicatedWirelessTransmittersAreFound()
+        {
+            HTSRepository repository = new HTSRepository(new HTSCarephone(38), "2057");
+            Func<int, StepSubStepDefinition> step = n => repository.GetSteps().Single(s => s.m_step == n);
+            HTSSettings settings = new HTSSettings();
+            settings.AddValue(step(1), "123456");
+            settings.AddValue(step(90), "123456");
+            settings.AddValue(step(91), "");
+            settings.AddValue(step(92), "");
+            Assert.Null(settings.IsDuplicatedWirelessTransmitters());
+
+            settings.AddValue(step(130), "123456");
+            Assert.Equal(new[] { 90, 130 }, settings.IsDuplicatedWirelessTransmitters().Keys.Select(s => s.m_step).OrderBy(n => n));
+        }
+    }
+}
