@@ -6,16 +6,22 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Resources;
+using System.Text.RegularExpressions;
+using System.Threading;
 using System.Windows.Forms;
 using ConfigurationManager.Properties;
 using HTS62_Programming_Tool.controls;
+using HTS62_Programming_Tool.Helpers;
+using HTS62_Programming_Tool.HTSCommands.Exceptions;
+using HTS62_Programming_Tool.Network;
 using HTS62_Programming_Tool.Print;
 using HTS62_Programming_Tool.UiTransformers;
 
 namespace HTS62_Programming_Tool
 {
     /// <summary>
-    /// Main window: the parameters of the chosen carephone, kept in .hts files, printed and exported.
+    /// Main window: the parameters of the chosen carephone, kept in .hts files, printed and exported; the carephones
+    /// found on the LAN, the connected one's information and its commands.
     /// </summary>
     public class MainForm : Form
     {
@@ -30,6 +36,19 @@ namespace HTS62_Programming_Tool
         private ToolStripMenuItem mnuLanguage;
         private ToolStripMenuItem mnuDisplayStepNumbers;
         private TabControl tabParameters;
+        private ToolStripMenuItem mnuDevice;
+        private ListView lvDevices;
+        private Button btnConnect;
+        private Button btnConnectIP;
+        private Button btnDisconnect;
+        private StatusUserControl statusConnection;
+        private ConnectedHTSInfo connectedInfo;
+        private ToolStripProgressBar progressBar;
+        private ToolStripStatusLabel lblProgress;
+
+        private TCPController m_tcpController;
+        private IPDeviceInfo m_deviceInfo;
+        private HTSVersion m_deviceVersion;
 
         public MainForm()
         {
@@ -44,6 +63,23 @@ namespace HTS62_Programming_Tool
                 mnuCarephone.DropDownItems.Add(new ToolStripMenuItem(each.Name, null, (sender, e) => SelectCarephone(type)));
             }
             SelectCarephone(carephone);
+
+            AutoDiscoverServer.Instance.OnNewDevice += device => BeginInvokeIfAlive(() =>
+                lvDevices.Items.Add(new DiscoveredDeviceListViewItem(device)));
+            AutoDiscoverServer.Instance.OnLostDevice += device => BeginInvokeIfAlive(() =>
+            {
+                foreach (DiscoveredDeviceListViewItem item in lvDevices.Items.Cast<DiscoveredDeviceListViewItem>().Where(i => i.DeviceInfo == device).ToList())
+                    lvDevices.Items.Remove(item);
+            });
+            EnableDeviceMenu();
+        }
+
+        private void BeginInvokeIfAlive(MethodInvoker action)
+        {
+            if (IsHandleCreated && !IsDisposed)
+            {
+                BeginInvoke(action);
+            }
         }
 
         /// <summary>
@@ -227,6 +263,326 @@ namespace HTS62_Programming_Tool
             }
         }
 
+        #region Device
+
+        private void Connect(string ip, IPDeviceInfo deviceInfo)
+        {
+            Disconnect();
+            m_deviceInfo = deviceInfo ?? new IPDeviceInfo { IPAddress = ip, DeviceName = ip };
+            connectedInfo.ClearFields(ip);
+            connectedInfo.UpdateData(m_deviceInfo, null);
+            m_tcpController = new TCPController();
+            connectedInfo.TcpController = m_tcpController;
+            TCPController controller = m_tcpController;
+            controller.OnConnecting += (address, visibleViaUDP) => BeginInvokeIfAlive(() =>
+            {
+                if (!string.IsNullOrEmpty(m_deviceInfo.Serial))
+                    statusConnection.SetConnectingStatus(visibleViaUDP, m_deviceInfo);
+            });
+            controller.OnConnectionEstablished += address => ThreadPool.QueueUserWorkItem(state => ReadVersion(controller));
+            controller.OnConnectionFailed += address => BeginInvokeIfAlive(() =>
+            {
+                statusConnection.SetConnectedDisabledStatus(m_deviceInfo);
+                MessageBox.Show(this, string.Format(GetTranslation("ConnectionFailed"), address), GetTranslation("DlgERROR"), MessageBoxButtons.OK, MessageBoxIcon.Stop);
+            });
+            controller.OnConnectionLost += address => BeginInvokeIfAlive(() =>
+            {
+                if (controller == m_tcpController)
+                {
+                    m_deviceVersion = null;
+                    statusConnection.SetDisconnectedStatus();
+                    EnableDeviceMenu();
+                }
+            });
+            try
+            {
+                controller.Connect(ip, 30, true);
+            }
+            catch (Exception ex)
+            {
+                Common.Trace.Instance.Error(ex, true);
+                statusConnection.SetConnectedDisabledStatus(m_deviceInfo);
+                MessageBox.Show(this, ex.Message, GetTranslation("DlgERROR"), MessageBoxButtons.OK, MessageBoxIcon.Stop);
+            }
+        }
+
+        // on connection: the device's version, its information and the commands its type allows
+        private void ReadVersion(TCPController controller)
+        {
+            VerCommand ver = new VerCommand();
+            bool answered = false;
+            try
+            {
+                answered = controller.ExecuteAndWaitForResult(ver) && ver.HTSProduct != null;
+            }
+            catch (Exception ex)
+            {
+                Common.Trace.Instance.Error(ex, true);
+            }
+            BeginInvokeIfAlive(() =>
+            {
+                if (controller != m_tcpController)
+                    return;
+                m_deviceVersion = answered ? ver.HTSProduct : null;
+                if (m_deviceVersion != null && m_deviceVersion.CMI == m_manager.Carephone.Version.CMI)
+                    m_manager.Carephone.SetVersion(m_deviceVersion);
+                statusConnection.SetConnectedEnabledStatus(m_deviceInfo);
+                connectedInfo.UpdateData(m_deviceInfo, m_deviceVersion);
+                EnableDeviceMenu();
+            });
+        }
+
+        private void Disconnect()
+        {
+            if (m_tcpController != null)
+            {
+                TCPController controller = m_tcpController;
+                m_tcpController = null;
+                m_deviceVersion = null;
+                controller.Dispose();
+            }
+            statusConnection.SetDisconnectedStatus();
+            EnableDeviceMenu();
+        }
+
+        private void EnableDeviceMenu()
+        {
+            foreach (ToolStripItem item in mnuDevice.DropDownItems)
+            {
+                item.Enabled = m_deviceVersion != null &&
+                    (!(item.Tag is CapabilitiesHelper.ItemMenuEnum) || CapabilitiesHelper.IsCompatible(m_deviceVersion.DeviceType, (CapabilitiesHelper.ItemMenuEnum)item.Tag));
+            }
+            btnDisconnect.Enabled = m_tcpController != null;
+        }
+
+        private void btnConnect_Click(object sender, EventArgs e)
+        {
+            DiscoveredDeviceListViewItem item = lvDevices.SelectedItems.Cast<DiscoveredDeviceListViewItem>().FirstOrDefault();
+            if (item != null)
+            {
+                Connect(item.DeviceInfo.IPAddress, item.DeviceInfo);
+            }
+        }
+
+        private void btnConnectIP_Click(object sender, EventArgs e)
+        {
+            using (ManualIPForm form = new ManualIPForm(Settings.Default.LastIP))
+            {
+                if (form.ShowDialog(this) == DialogResult.OK)
+                {
+                    Settings.Default.LastIP = form.SelectedIP;
+                    Settings.Default.Save();
+                    Connect(form.SelectedIP, AutoDiscoverServer.Instance.GetDeviceInfoSync(form.SelectedIP));
+                }
+            }
+        }
+
+        // runs a device command; the device's refusals are shown
+        private void RunDeviceCommand(Action command)
+        {
+            Cursor = Cursors.WaitCursor;
+            try
+            {
+                command();
+            }
+            catch (EventHandlerRunningException ex)
+            {
+                Common.Trace.Instance.Error(ex, true);
+                MessageBox.Show(this, GetTranslation("TheOperationCannotBePerformedTheDeviceIsProcessingAnAlarm"), GetTranslation("DeviceBusy"), MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
+            catch (Exception ex)
+            {
+                Common.Trace.Instance.Error(ex, true);
+                MessageBox.Show(this, ex.Message, GetTranslation("DlgERROR"), MessageBoxButtons.OK, MessageBoxIcon.Stop);
+            }
+            finally
+            {
+                Cursor = Cursors.Default;
+            }
+        }
+
+        private void Report(bool success, string successKey, string failureKey)
+        {
+            MessageBox.Show(this, GetTranslation(success ? successKey : failureKey), Text, MessageBoxButtons.OK, success ? MessageBoxIcon.Information : MessageBoxIcon.Error);
+        }
+
+        private T Execute<T>(T command) where T : HTSCommand
+        {
+            if (!m_tcpController.ExecuteAndWaitForResult(command))
+                throw new Exception(GetTranslation("NoAnswer"));
+            return command;
+        }
+
+        private void mnuReadParameters_Click(object sender, EventArgs e)
+        {
+            RunDeviceCommand(() =>
+            {
+                m_manager.ReadFileContent(Execute(new ReadUserParametersCommand()).Settings);
+                m_manager.Carephone.SetVersion(m_deviceVersion);
+                m_manager.ChangeRepositoryLanugage(ParametersLanguage);
+                m_currentFile = string.Empty;
+                ShowParameters();
+            });
+        }
+
+        private void mnuWriteParameters_Click(object sender, EventArgs e)
+        {
+            StoreValues();
+            if (!ConfirmWirelessTransmitters())
+                return;
+            RunDeviceCommand(() =>
+            {
+                foreach (string line in m_manager.GetFileContent())
+                {
+                    Execute(new WriteUserParametersCommand(line)).CheckResult();
+                }
+                Report(true, "ParametersWritten", null);
+            });
+        }
+
+        private void mnuSetDateTime_Click(object sender, EventArgs e)
+        {
+            RunDeviceCommand(() =>
+            {
+                new SetDateTimeCommand().Execute(m_tcpController);
+                Report(true, "DateTimeSet", null);
+            });
+        }
+
+        private void mnuAlarmTest_Click(object sender, EventArgs e)
+        {
+            using (TriggerForm form = new TriggerForm(m_tcpController, CarephoneRepository.GetDeviceInfo(m_deviceVersion.CMI)))
+            {
+                form.ShowDialog(this);
+            }
+        }
+
+        private void mnuMaintenance_Click(MaintenanceCommandEnum test)
+        {
+            RunDeviceCommand(() => Report(Execute(new MaintenanceCommand(test)).IsCommandSuccessful, "TestStarted", "TestFailed"));
+        }
+
+        private void mnuGsmInfo_Click(object sender, EventArgs e)
+        {
+            RunDeviceCommand(() =>
+            {
+                GsmModuleInfo info = Execute(new GsmVerCommand()).GsmModuleInfo;
+                MessageBox.Show(this, info == null ? GetTranslation("NoGsmModule") : string.Format(GetTranslation("GsmModuleInfo"),
+                    info.ProductType, info.SerialNumber, info.IMEI, info.Version, info.Connection, info.SimCardStatus, info.SignalLevel), GetTranslation("keyGsmInfo"));
+            });
+        }
+
+        private void mnuReadRFCode_Click(object sender, EventArgs e)
+        {
+            RunDeviceCommand(() =>
+            {
+                string code = Execute(new ReadRFCodeCommand()).RFCode;
+                MessageBox.Show(this, code == string.Empty ? GetTranslation("NoRFCode") : string.Format(GetTranslation("RFCode"), code), GetTranslation("keyReadRFCode"));
+            });
+        }
+
+        private void mnuFactoryReset_Click(object sender, EventArgs e)
+        {
+            if (MessageBox.Show(this, GetTranslation("ConfirmFactoryReset"), GetTranslation("DlgWarning"), MessageBoxButtons.YesNo, MessageBoxIcon.Warning) == DialogResult.Yes)
+            {
+                RunDeviceCommand(() => Report(Execute(new FactoryResetCommand()).Result.ToUpper().Contains("OK"), "FactoryResetDone", "FactoryResetFailed"));
+            }
+        }
+
+        private void mnuCommandLine_Click(object sender, EventArgs e)
+        {
+            new TelnetForm(m_tcpController).Show(this);
+        }
+
+        private string ChooseFile(string title, string lastFile)
+        {
+            using (OpenFileDialog dialog = new OpenFileDialog { Title = title, FileName = lastFile })
+            {
+                return dialog.ShowDialog(this) == DialogResult.OK ? dialog.FileName : null;
+            }
+        }
+
+        // progress and result of an upload, shown in the status bar
+        private void ShowUploadProgress(int progress, string status)
+        {
+            BeginInvokeIfAlive(() =>
+            {
+                progressBar.Value = Math.Max(0, Math.Min(100, progress));
+                lblProgress.Text = GetTranslation(status);
+            });
+        }
+
+        private void ShowUploadResult(string error)
+        {
+            BeginInvokeIfAlive(() =>
+            {
+                progressBar.Value = 0;
+                lblProgress.Text = string.Empty;
+                mnuDevice.Enabled = true;
+                if (error == null)
+                    MessageBox.Show(this, GetTranslation("ReflashSuccessful"), Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
+                else
+                    MessageBox.Show(this, error, GetTranslation("DlgERROR"), MessageBoxButtons.OK, MessageBoxIcon.Stop);
+            });
+        }
+
+        private void mnuVoiceUpload_Click(object sender, EventArgs e)
+        {
+            string voiceFile = ChooseFile(GetTranslation("keyVoiceFile"), Settings.Default.LastVoiceFile);
+            if (voiceFile == null)
+                return;
+            Settings.Default.LastVoiceFile = voiceFile;
+            Settings.Default.Save();
+            VoiceReflashCommand command = new VoiceReflashCommand(voiceFile);
+            command.OnProgress += ShowUploadProgress;
+            command.OnError += ShowUploadResult;
+            command.OnSuccess += () => ShowUploadResult(null);
+            mnuDevice.Enabled = false;
+            m_tcpController.ExecuteAsync(command);
+        }
+
+        private void mnuFirmwareReflash_Click(object sender, EventArgs e)
+        {
+            string voiceFile = ChooseFile(GetTranslation("keyVoiceFile"), Settings.Default.LastVoiceFile);
+            string firmwareFile = voiceFile == null ? null : ChooseFile(GetTranslation("keyFirmwareFile"), Settings.Default.LastFirmwareFile);
+            if (firmwareFile == null)
+                return;
+            Settings.Default.LastVoiceFile = voiceFile;
+            Settings.Default.LastFirmwareFile = firmwareFile;
+            Settings.Default.Save();
+
+            CMOptionsManager options = new CMOptionsManager();
+            if (!options.ByPassReflashFileChecksumVerification && !CRC32.IsCrcValid(firmwareFile))
+            {
+                MessageBox.Show(this, GetTranslation("ReflashErrorBadChecksum"), GetTranslation("DlgERROR"), MessageBoxButtons.OK, MessageBoxIcon.Stop);
+                return;
+            }
+            Match version = Regex.Match(Path.GetFileName(firmwareFile), @"\d+(\.\d+){2,3}");
+            if (!options.ByPassReflashCheckMajorVersion && !new HTSVersion { Firmware = version.Value }.IsSameFirmwareFamily(m_deviceVersion))
+            {
+                MessageBox.Show(this, GetTranslation("ReflashErrorOtherFirmwareFamily"), GetTranslation("DlgERROR"), MessageBoxButtons.OK, MessageBoxIcon.Stop);
+                return;
+            }
+
+            bool keepAudio = MessageBox.Show(this, GetTranslation("KeepUserAudioMessage"), Text, MessageBoxButtons.YesNo) == DialogResult.Yes;
+            bool keepSettings = MessageBox.Show(this, GetTranslation("KeepUserSettings"), Text, MessageBoxButtons.YesNo) == DialogResult.Yes;
+            VoiceAndFirmwareReflashCommand command = new VoiceAndFirmwareReflashCommand(voiceFile, firmwareFile, keepAudio, keepSettings, Settings.Default.FactorySettingsReflash);
+            command.OnProgress += ShowUploadProgress;
+            command.OnError += ShowUploadResult;
+            command.OnSuccess += () => ShowUploadResult(null);
+            mnuDevice.Enabled = false;
+            m_tcpController.ExecuteAsync(command);
+        }
+
+        protected override void OnFormClosed(FormClosedEventArgs e)
+        {
+            AutoDiscoverServer.Instance.Stop();
+            Disconnect();
+            base.OnFormClosed(e);
+        }
+
+        #endregion
+
         private void InitializeComponent()
         {
             this.menu = new MenuStrip();
@@ -243,16 +599,58 @@ namespace HTS62_Programming_Tool
             this.mnuLanguage = new ToolStripMenuItem(GetTranslation("keyParametersLanguage"));
             ToolStripMenuItem mnuView = new ToolStripMenuItem(GetTranslation("keyViewMenu"));
             mnuView.DropDownItems.AddRange(new ToolStripItem[] { this.mnuDisplayStepNumbers, this.mnuLanguage });
-            this.menu.Items.AddRange(new ToolStripItem[] { mnuFile, this.mnuCarephone, mnuView });
+            this.mnuDevice = new ToolStripMenuItem(GetTranslation("keyDeviceMenu"));
+            AddDeviceItem("keyReadParameters", CapabilitiesHelper.ItemMenuEnum.ReadParameters, mnuReadParameters_Click);
+            AddDeviceItem("keyWriteParameters", CapabilitiesHelper.ItemMenuEnum.WriteParameters, mnuWriteParameters_Click);
+            AddDeviceItem("keySetDateTime", CapabilitiesHelper.ItemMenuEnum.SetDateAndTime, mnuSetDateTime_Click);
+            AddDeviceItem("keySelectATrigger", CapabilitiesHelper.ItemMenuEnum.AlarmTestMode, mnuAlarmTest_Click);
+            AddDeviceItem("keyWirelessRangeTest", CapabilitiesHelper.ItemMenuEnum.WirelessRangeTest, (sender, e) => mnuMaintenance_Click(MaintenanceCommandEnum.WirelessRangeTest));
+            AddDeviceItem("keyGsmSignalLevelTest", CapabilitiesHelper.ItemMenuEnum.GSMSignalLevelTest, (sender, e) => mnuMaintenance_Click(MaintenanceCommandEnum.GsmSgnalLevel));
+            AddDeviceItem("keyGsmInfo", null, mnuGsmInfo_Click);
+            AddDeviceItem("keyReadRFCode", null, mnuReadRFCode_Click);
+            AddDeviceItem("keyFactoryReset", CapabilitiesHelper.ItemMenuEnum.ResetToDefaultParameters, mnuFactoryReset_Click);
+            AddDeviceItem("keyCommandLine", CapabilitiesHelper.ItemMenuEnum.CommandLine, mnuCommandLine_Click);
+            AddDeviceItem("keyVoiceUpload", CapabilitiesHelper.ItemMenuEnum.LocalVoiceAnnouncement, mnuVoiceUpload_Click);
+            AddDeviceItem("keyFirmwareReflash", CapabilitiesHelper.ItemMenuEnum.FirmwareReflash, mnuFirmwareReflash_Click);
+            this.menu.Items.AddRange(new ToolStripItem[] { mnuFile, this.mnuCarephone, mnuView, this.mnuDevice });
+
+            this.lvDevices = new ListView { View = View.Details, FullRowSelect = true, MultiSelect = false, HideSelection = false, Location = new Point(3, 3), Size = new Size(244, 120) };
+            this.lvDevices.Columns.Add(GetTranslation("deviceNameHeader"), 90);
+            this.lvDevices.Columns.Add(GetTranslation("HTSSerialNumberHeader"), 80);
+            this.lvDevices.Columns.Add(GetTranslation("ipHeader"), 70);
+            this.lvDevices.DoubleClick += btnConnect_Click;
+            this.btnConnect = new Button { Text = GetTranslation("keyConnect"), Location = new Point(3, 127), Size = new Size(70, 23) };
+            this.btnConnect.Click += btnConnect_Click;
+            this.btnConnectIP = new Button { Text = GetTranslation("keyConnectIP"), Location = new Point(76, 127), Size = new Size(90, 23) };
+            this.btnConnectIP.Click += btnConnectIP_Click;
+            this.btnDisconnect = new Button { Text = GetTranslation("keyDisconnect"), Location = new Point(169, 127), Size = new Size(78, 23) };
+            this.btnDisconnect.Click += (sender, e) => Disconnect();
+            this.statusConnection = new StatusUserControl { Location = new Point(3, 155) };
+            this.connectedInfo = new ConnectedHTSInfo { Location = new Point(3, 208) };
+            this.connectedInfo.TranslateHeaderFields();
+            Panel devicePanel = new Panel { Dock = DockStyle.Left, Width = 252, AutoScroll = true };
+            devicePanel.Controls.AddRange(new Control[] { this.lvDevices, this.btnConnect, this.btnConnectIP, this.btnDisconnect, this.statusConnection, this.connectedInfo });
+
+            this.progressBar = new ToolStripProgressBar();
+            this.lblProgress = new ToolStripStatusLabel();
+            StatusStrip statusStrip = new StatusStrip();
+            statusStrip.Items.AddRange(new ToolStripItem[] { this.progressBar, this.lblProgress });
 
             this.tabParameters = new TabControl { Dock = DockStyle.Fill };
             this.Controls.Add(this.tabParameters);
+            this.Controls.Add(devicePanel);
+            this.Controls.Add(statusStrip);
             this.Controls.Add(this.menu);
             this.MainMenuStrip = this.menu;
-            this.ClientSize = new Size(800, 600);
+            this.ClientSize = new Size(1050, 640);
             this.Icon = Properties.Resources.logo;
             this.Name = "MainForm";
             this.StartPosition = FormStartPosition.CenterScreen;
+        }
+
+        private void AddDeviceItem(string key, CapabilitiesHelper.ItemMenuEnum? item, EventHandler onClick)
+        {
+            this.mnuDevice.DropDownItems.Add(new ToolStripMenuItem(GetTranslation(key), null, onClick) { Tag = item });
         }
     }
 }

@@ -15,6 +15,7 @@ namespace HTS62_Programming_Tool
 			Application.SetCompatibleTextRenderingDefault(false);
 
 			var application = new SingleInstanceController();
+			Network.AutoDiscoverServer.Instance.Start();
 			application.Run(args);
 		}
 		
