@@ -2,10 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Threading;
 using System.Windows.Forms;
 using HTS62_Programming_Tool;
 using HTS62_Programming_Tool.controls;
+using HTS62_Programming_Tool.Helpers;
+using HTS62_Programming_Tool.Network;
 using HTS62_Programming_Tool.Print;
 using ProtocolUtilities.RB2000;
 using Xunit;
@@ -187,6 +190,106 @@ namespace CarePhone.Tests
 
             settings.AddValue(step(130), "123456");
             Assert.Equal(new[] { 90, 130 }, settings.IsDuplicatedWirelessTransmitters().Keys.Select(s => s.m_step).OrderBy(n => n));
+        }
+    }
+}
+
+namespace CarePhone.Tests
+{
+    public class HTS62DeviceRulesTests
+    {
+        [Fact]
+        public void ConnectionFailsWhereNoDeviceListens()
+        {
+            using (TCPController tcp = new TCPController())
+            {
+                ManualResetEvent failed = new ManualResetEvent(false);
+                tcp.OnConnectionFailed += address => failed.Set();
+                tcp.Connect("127.0.0.1", 1, false);
+                Assert.True(failed.WaitOne(10000));
+                Assert.False(tcp.IsConnected);
+            }
+        }
+
+        [Fact]
+        public void DiscoveryAnswersAreReadWithEitherSeparator()
+        {
+            IPEndPoint from = new IPEndPoint(IPAddress.Loopback, 10025);
+            IPDeviceInfo info = new IPDeviceInfo("RDISC0\x1EHTS62\x1E" + "05A1B2C3D4E5\x1E" + "26\x1E" + "2.1.5.123", from);
+            Assert.Equal("05-A1B2-C3D4-E5", info.Serial);
+            Assert.Equal("2.1.5.123", info.FWVersion);
+            IPDeviceInfo dashed = new IPDeviceInfo("RDISC0-HTS62-05A1B2C3D4E5-26-2.1.5.123", from);
+            Assert.Equal("HTS62", dashed.DeviceName);
+            Assert.Equal("26", dashed.CMI);
+            Assert.Throws<Exception>(() => new IPDeviceInfo("RDISC0\x1EHTS62\x1E" + "26", from));
+            Assert.Equal("A1B2C3", HTS62_Programming_Tool.Helper.SerialNumberHelper.Format("A1-B2C3"));
+        }
+
+        [Fact]
+        public void MenuItemsFollowTheDeviceType()
+        {
+            Assert.True(CapabilitiesHelper.IsCompatible(CapabilitiesHelper.DeviceTypeEnum.TA70, CapabilitiesHelper.ItemMenuEnum.ReadParameters));
+            Assert.False(CapabilitiesHelper.IsCompatible(CapabilitiesHelper.DeviceTypeEnum.TA70, CapabilitiesHelper.ItemMenuEnum.AlarmTestMode));
+            Assert.True(CapabilitiesHelper.IsCompatible(CapabilitiesHelper.DeviceTypeEnum.TA72, CapabilitiesHelper.ItemMenuEnum.AlarmTestMode));
+            Assert.False(CapabilitiesHelper.IsCompatible(CapabilitiesHelper.DeviceTypeEnum.TA72, CapabilitiesHelper.ItemMenuEnum.GSMSignalLevelTest));
+            Assert.True(CapabilitiesHelper.IsCompatible(CapabilitiesHelper.DeviceTypeEnum.TA74GSM, CapabilitiesHelper.ItemMenuEnum.GSMSignalLevelTest));
+            Assert.False(CapabilitiesHelper.IsCompatible(CapabilitiesHelper.DeviceTypeEnum.UNDEFINED, CapabilitiesHelper.ItemMenuEnum.ReadParameters));
+        }
+
+        [Fact]
+        public void TwoButtonCarephonesGetTheShorterTriggerList()
+        {
+            int count(CarephoneRepository.DevInfo info)
+            {
+                using (TriggerForm form = new TriggerForm(null, info))
+                {
+                    return ((System.Collections.IList)Fields<ComboBox>(form).Single().DataSource).Count;
+                }
+            }
+            int all = Enum.GetValues(typeof(ForceTriggerCommand.Triggers)).Length;
+            Assert.Equal(all, count(CarephoneRepository.GetDeviceInfo(38)));
+            Assert.True(count(CarephoneRepository.GetDeviceInfo(32)) < all);
+            Assert.Equal(0, count(CarephoneRepository.GetDeviceInfo(35)));
+        }
+
+        private static IEnumerable<T> Fields<T>(Control parent) where T : Control
+        {
+            return parent.Controls.Cast<Control>().SelectMany(c => (c is T ? new[] { (T)c } : Enumerable.Empty<T>()).Concat(Fields<T>(c)));
+        }
+
+        [Fact]
+        public void FirmwareFileChecks()
+        {
+            string file = Path.GetTempFileName();
+            try
+            {
+                byte[] body = Enumerable.Range(0, 64).Select(i => (byte)i).ToArray();
+                File.WriteAllBytes(file, body.Concat(BitConverter.GetBytes(CRC32.GetCrc32(body))).ToArray());
+                Assert.True(CRC32.IsCrcValid(file));
+                body[10] ^= 0xFF;
+                File.WriteAllBytes(file, body.Concat(BitConverter.GetBytes(CRC32.GetCrc32(body.Select((b, i) => i == 10 ? (byte)(b ^ 0xFF) : b).ToArray()))).ToArray());
+                Assert.False(CRC32.IsCrcValid(file));
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+
+            HTSVersion device = new HTSVersion { Firmware = "2.1.5.123" };
+            Assert.True(new HTSVersion { Firmware = "2.3.0.7" }.IsSameFirmwareFamily(device));
+            Assert.False(new HTSVersion { Firmware = "3.1.5.123" }.IsSameFirmwareFamily(device));
+            Assert.False(new HTSVersion { Firmware = "" }.IsSameFirmwareFamily(device));
+        }
+
+        [Fact]
+        public void SlicesOfAnUnevenLength()
+        {
+            byte[] data = Enumerable.Range(1, 2500).Select(i => (byte)i).ToArray();
+
+            Assert.Equal(new[] { 1024, 1024, 452 }, data.Slices(1024, false).Select(s => s.Length));
+            Assert.Equal(data, data.Slices(1024, false).SelectMany(s => s).ToArray());
+            Assert.Equal(new[] { 1024, 1024, 1024 }, data.Slices(1024, true).Select(s => s.Length));
+            Assert.Equal(0, data.Slices(1024, true).Last()[452]);
         }
     }
 }

@@ -197,7 +197,7 @@ namespace HTSDeviceStandIn
                         ? "type: GSM module\r\nserialnum: 35391307\r\nIMEI: 353913070003473\r\nversion: 12.00.004\r\nconnect: registered\r\nsimstatus: ready\r\nsignlev: 21" + PROMPT
                         : "sorry, no GSM module" + PROMPT;
                 case "readrfcode":
-                    return (RFCode != string.Empty ? RFCode : "FAIL") + PROMPT;
+                    return RFCode != string.Empty ? RFCode : "FAIL";
                 case "resethts":
                     Settings = new List<string>(m_factorySettings);
                     return "OK" + PROMPT;

@@ -341,6 +341,9 @@ namespace HTS62_Programming_Tool.Network
                 {
                     try
                     {
+                        // a socket whose connection failed is not connected again (Mono never answers)
+                        m_client = new TcpClient();
+                        SetKeepAlive(m_client);
                         m_client.BeginConnect(
                             m_target,
                             SHELL_PORT,
