@@ -31,6 +31,8 @@ namespace HTSDeviceStandIn
         public string LangIds = "2057,1031";
         public string RFCode = "123456";
         public volatile bool Busy;
+        // seconds before the shell opens, as the device's shell opens when the user asks for it on the device
+        public int ShellDelay;
         public List<string> Settings = new List<string>();
         public byte[] LastUpload;
         public string LastFirmwareOptions;
@@ -59,8 +61,9 @@ namespace HTSDeviceStandIn
             }
             m_udp = new UdpClient(new IPEndPoint(address, PORT));
             m_tcp = new TcpListener(address, PORT);
-            m_tcp.Start();
             new Thread(AnswerDiscovery) { IsBackground = true }.Start();
+            Thread.Sleep(ShellDelay * 1000);
+            m_tcp.Start();
             new Thread(AcceptShell) { IsBackground = true }.Start();
         }
 

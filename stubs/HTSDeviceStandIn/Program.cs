@@ -29,15 +29,16 @@ namespace HTSDeviceStandIn
                     case "--paired": device.PairedSerial = value; break;
                     case "--rfcode": device.RFCode = value; break;
                     case "--busy": device.Busy = value == "1"; break;
+                    case "--shell-delay": device.ShellDelay = int.Parse(value); break;
                     case "--hts": device.Seed(File.ReadAllLines(value)); break;
                     case "--bind": address = IPAddress.Parse(value); break;
                     default:
-                        Console.Error.WriteLine("usage: HTSDeviceStandIn.exe [--name N] [--serial 12HEX] [--cmi DEC] [--fw A.B.C.D] [--voice V] [--hw H] [--mac 12HEX] [--paired SERIAL] [--rfcode CODE] [--busy 0|1] [--hts FILE] [--bind IP]");
+                        Console.Error.WriteLine("usage: HTSDeviceStandIn.exe [--name N] [--serial 12HEX] [--cmi DEC] [--fw A.B.C.D] [--voice V] [--hw H] [--mac 12HEX] [--paired SERIAL] [--rfcode CODE] [--busy 0|1] [--shell-delay SECONDS] [--hts FILE] [--bind IP]");
                         return 2;
                 }
             }
-            device.Start(address);
             Console.WriteLine("{0} {1} CMI {2} firmware {3} on {4}:{5}", device.Name, device.Serial, device.Cmi, device.Firmware, address, HTSDevice.PORT);
+            device.Start(address);
             string line;
             while (true)
             {

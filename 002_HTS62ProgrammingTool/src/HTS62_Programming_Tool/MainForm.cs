@@ -297,6 +297,7 @@ namespace HTS62_Programming_Tool
             try
             {
                 controller.Connect(ip, 30, true);
+                EnableDeviceMenu();
             }
             catch (Exception ex)
             {
@@ -314,6 +315,11 @@ namespace HTS62_Programming_Tool
             try
             {
                 answered = controller.ExecuteAndWaitForResult(ver) && ver.HTSProduct != null;
+            }
+            catch (EventHandlerRunningException ex)
+            {
+                Common.Trace.Instance.Error(ex, true);
+                BeginInvokeIfAlive(() => MessageBox.Show(this, GetTranslation("TheOperationCannotBePerformedTheDeviceIsProcessingAnAlarm"), GetTranslation("DeviceBusy"), MessageBoxButtons.OK, MessageBoxIcon.Error));
             }
             catch (Exception ex)
             {

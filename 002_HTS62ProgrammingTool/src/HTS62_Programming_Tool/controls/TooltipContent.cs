@@ -10,7 +10,7 @@ namespace HTS62_Programming_Tool.controls
     {
         private const int MARGIN = 6;
         private const int TEXT_WIDTH = 220;
-        private Label lblInfo = new Label { Location = new Point(MARGIN, MARGIN), Size = new Size(TEXT_WIDTH, 0), AutoSize = false };
+        private Label lblInfo = new Label { Location = new Point(MARGIN, MARGIN), AutoSize = true, MaximumSize = new Size(TEXT_WIDTH, 0) };
         private PictureBox picture = new PictureBox { SizeMode = PictureBoxSizeMode.AutoSize };
 
         public TooltipContent()
@@ -27,7 +27,6 @@ namespace HTS62_Programming_Tool.controls
             set
             {
                 lblInfo.Text = value;
-                lblInfo.Height = TextRenderer.MeasureText(value, lblInfo.Font, new Size(TEXT_WIDTH, 0), TextFormatFlags.WordBreak).Height;
                 picture.Location = new Point(MARGIN, lblInfo.Bottom + MARGIN);
             }
         }
