@@ -120,7 +120,6 @@ namespace CarePhone.Tests
             manager.ReadFileContent(Execute(new ReadUserParametersCommand()).Settings);
             Assert.Equal("0301234567", manager.GetValue(1, 0));
 
-            HTSSettings settings = manager.Settings;
             HTSRepository repository = new HTSRepository(manager.Carephone, "2057");
             manager.ClearSettings();
             foreach (StepSubStepDefinition step in repository.GetSteps())

@@ -75,7 +75,6 @@ namespace CarePhone.Tests
         {
             HTSCarephoneManager manager = new HTSCarephoneManager(new HTSCarephone(38), "2057");
             manager.OpenFile(WriteHtsFile("first.hts", "0301234567#", "12345678"));
-            HTSSettings settings = manager.Settings;
             string saved = Path.Combine(m_directory, "saved.hts");
             manager.SaveFile(saved);
 
