@@ -71,6 +71,28 @@ namespace CarePhone.Tests
         }
 
         [Fact]
+        public void EditedValueStaysWhenStepNumbersAreShown()
+        {
+            using (MainForm form = new MainForm())
+            {
+                form.Show();
+                ComboBox value = Fields(form).Single(f => f.Step.m_step == 1 && f.Step.m_subStep == 0).Controls.OfType<ComboBox>().Single();
+                value.Focus();
+                value.Text = "0301111111";
+                Application.DoEvents();
+                ToolStripMenuItem stepNumbers = form.MainMenuStrip.Items.Cast<ToolStripMenuItem>().SelectMany(m => m.DropDownItems.OfType<ToolStripMenuItem>())
+                    .Single(m => m.Text == MainForm.GetTranslation("keyDisplayStepNumbers"));
+
+                stepNumbers.PerformClick();
+                Application.DoEvents();
+                stepNumbers.PerformClick(); // back to the saved setting
+
+                Assert.True(form.Visible);
+                Assert.Equal("0301111111", FieldValue(form, 1));
+            }
+        }
+
+        [Fact]
         public void SavedFileIsReadBack()
         {
             HTSCarephoneManager manager = new HTSCarephoneManager(new HTSCarephone(38), "2057");

@@ -124,6 +124,7 @@ namespace HTS62_Programming_Tool
         private void ShowParameters()
         {
             tabParameters.SuspendLayout();
+            tabParameters.Focus();
             tabParameters.TabPages.Clear();
             m_fields.Clear();
             foreach (KeyValuePair<int, string> tab in m_manager.GetTabs())
