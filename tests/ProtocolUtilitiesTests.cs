@@ -77,6 +77,33 @@ namespace CarePhone.Tests
             Assert.Equal("0301234567E", RB2000Data.Format("0301234567#", StepType.ST002_PhoneNumer));
             Assert.Equal("135", RB2000Data.Format("21", StepType.ST005_BitField));
             Assert.Equal("A", RB2000Data.Format("0", StepType.ST005_BitField));
+            // every value that passes the check is formatted
+            Assert.Equal("A", RB2000Data.Format("", StepType.ST005_BitField));
+            Assert.Equal("1234567890", RB2000Data.Format("9999999999", StepType.ST005_BitField));
+            Assert.True(RB2000Data.IsValid("A", StepType.ST006_FufiCode));
+            Assert.Equal("A", RB2000Data.Format("A", StepType.ST006_FufiCode));
+            Assert.Equal("40000", RB2000Data.Format("40000", StepType.ST014_FufiCode5DigitsLimited));
+        }
+
+        [Fact]
+        public void FufiOffOfStep4LeavesStep40AsItIs()
+        {
+            RB2000Formater formater = new RB2000Formater(true);
+            formater.UseShortConfig();
+            SortedList<StepSubStepPair, string> values = new SortedList<StepSubStepPair, string>(Comparer<StepSubStepPair>.Create((a, b) => (a.Step * 100 + a.SubStep).CompareTo(b.Step * 100 + b.SubStep)));
+            foreach (int step in new[] { 4, 40 })
+            {
+                formater.DefineType(step, 0, (int)StepType.ST011_HTS5xAndHTS3100xxBCDFormat);
+                formater.DefineType(step, 1, (int)StepType.ST001_General);
+                values.Add(new StepSubStepPair(step, 0), step == 4 ? "99" : "12");
+                values.Add(new StepSubStepPair(step, 1), "5");
+            }
+            formater.SetValues(values);
+
+            string xml = formater.ToRB2000().Single();
+
+            Assert.Contains("<v a=\"0401\">0</v>", xml);
+            Assert.Contains("<v a=\"4001\">5</v>", xml);
         }
 
         [Fact]

@@ -395,6 +395,11 @@ namespace ProtocolUtilities.RB2000
                         specialCaseContactFufiFormat = true;
                     }
 
+                    if ((step == 4 || step == 40) && subStep == 0)
+                    {
+                        specialCaseFufiOff = false; //each of steps 4 and 40 has its own fufi off
+                    }
+
                     if (step == 4 && subStep == 0 && type == RB2000DeviceDriverEnum.StepType.ST011_HTS5xAndHTS3100xxBCDFormat && dataValue == "99" //Fufi off,encode and pad
                         || step == 40 && subStep == 0 && type == RB2000DeviceDriverEnum.StepType.ST011_HTS5xAndHTS3100xxBCDFormat && dataValue == "99") //Fufi off, encode and pad
                     {

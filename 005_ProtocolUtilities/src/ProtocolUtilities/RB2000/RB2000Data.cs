@@ -498,7 +498,8 @@ namespace ProtocolUtilities.RB2000
                     break;
 
                 case RB2000DeviceDriverEnum.StepType.ST005_BitField:
-                    int tmp2 = Int32.Parse(value);
+                    long tmp2 = 0;
+                    long.TryParse(value, out tmp2);
                     if (tmp2 == 0)
                     {
                         ret = "A";
@@ -518,7 +519,7 @@ namespace ProtocolUtilities.RB2000
 
                 case RB2000DeviceDriverEnum.StepType.ST006_FufiCode:
                     if (value == "00000" || value == "00000000") ret = value;
-                    else if (value == string.Empty) ret = "A";
+                    else if (value == string.Empty || value.Equals("A", System.StringComparison.OrdinalIgnoreCase)) ret = "A";
                     else
                     {
                         value = Tools.StringMaxSize(value, 8);
@@ -604,7 +605,7 @@ namespace ProtocolUtilities.RB2000
                     else
                     {
                         value = Tools.StringMaxSize(value, 5);
-                        Int16 tmp5 = Int16.Parse(value, System.Globalization.NumberStyles.AllowLeadingWhite);
+                        int tmp5 = Int32.Parse(value, System.Globalization.NumberStyles.AllowLeadingWhite);
                         ret = value;
                         if (tmp5 != 0)
                         {

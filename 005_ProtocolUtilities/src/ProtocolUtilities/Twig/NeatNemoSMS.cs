@@ -139,10 +139,10 @@ namespace ProtocolUtilities.Twig
                         return E_SYSTEM_EVENT_CODE.BATTERY_RECHARGED;
                     //10=GPS signal lost
                     case "10":
-                        return E_SYSTEM_EVENT_CODE.AdministratorBattery;
+                        return E_SYSTEM_EVENT_CODE.PARSE;
                     //11=GPS Position timeout
                     case "11":
-                        return E_SYSTEM_EVENT_CODE.PressedCentralCenterButton;
+                        return E_SYSTEM_EVENT_CODE.PARSE;
                     //12=Device Restart
                     case "12":
                         return E_SYSTEM_EVENT_CODE.DEVICE_RESTART;
@@ -154,7 +154,7 @@ namespace ProtocolUtilities.Twig
                         return E_SYSTEM_EVENT_CODE.TWIG_EVENT_LOW_BATTERY_HALF_POWER;
                     //19=Low battery 20%
                     case "19":
-                        return E_SYSTEM_EVENT_CODE.Sos;
+                        return E_SYSTEM_EVENT_CODE.LOW_BATTERY;
                     //25=Accept(?) incoming call
                     case "25":
                         return E_SYSTEM_EVENT_CODE.ClearedAdditionalNumbers;
@@ -253,7 +253,11 @@ namespace ProtocolUtilities.Twig
 
             //If S or W then make co-ord a negative
             if (prefix == 'S' || prefix == 'W')
+            {
                 degrees = degrees * -1;
+                minutes = minutes * -1;
+                seconds = seconds * -1;
+            }
 
             return ConvertDegreeAngleToDouble(degrees, minutes, seconds).ToString("0.00000", CultureInfo.InvariantCulture);
         }

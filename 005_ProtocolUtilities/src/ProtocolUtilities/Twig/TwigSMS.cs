@@ -150,7 +150,11 @@ namespace ProtocolUtilities.Twig
 
             //If S or W then make co-ord a negative
             if (prefix == 'S' || prefix == 'W')
+            {
                 degrees = degrees * -1;
+                minutes = minutes * -1;
+                seconds = seconds * -1;
+            }
             return ConvertDegreeAngleToDouble(degrees, minutes, seconds).ToString("0.00000", CultureInfo.InvariantCulture);
         }
 
