@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 using CTIServerConfig;
 using RALVONOCore;
@@ -56,6 +57,20 @@ namespace CarePhone.Tests
             Assert.Equal(Guid.Empty, MobSecCallSupervision.Instance.IsActiveMobSecCall("+4917022"));
             Assert.Equal(callEvent, MobSecCallSupervision.Instance.IsRecentMobSecCall("+4917022"));
             Assert.Equal((int)E_SYSTEM_EVENT_CODE.SEC_MOBSEC, MobSecCallSupervision.Instance.NotifyIncomingMobSecCall("+4917033", Guid.NewGuid()));
+        }
+
+        [Fact]
+        public void CallsNotifiedFromSeveralThreadsAreAllKept()
+        {
+            Dictionary<string, Guid> calls = Enumerable.Range(0, 5000).ToDictionary(i => "+4917" + i, i => Guid.NewGuid());
+
+            calls.AsParallel().WithDegreeOfParallelism(4).ForAll(call =>
+            {
+                MobSecCallSupervision.Instance.NotifyIncomingMobSecCall(call.Key, call.Value);
+                MobSecCallSupervision.Instance.NotifyEndCall(Guid.NewGuid());
+            });
+
+            Assert.All(calls, call => Assert.Equal(call.Value, MobSecCallSupervision.Instance.IsActiveMobSecCall(call.Key)));
         }
 
         [Fact]

@@ -36,21 +36,27 @@ namespace RALVONOCore.MobSec
 
         public Guid IsActiveMobSecCall(string cli)
         {
-            if (m_activeMobSecCallsByCLI.ContainsKey(cli)
-                && m_activeMobSecCallsByCLI[cli].IsInPI)
+            lock (m_activeMobSecCallsByCLI)
             {
-                return m_activeMobSecCallsByCLI[cli].EventID;
+                if (m_activeMobSecCallsByCLI.ContainsKey(cli)
+                    && m_activeMobSecCallsByCLI[cli].IsInPI)
+                {
+                    return m_activeMobSecCallsByCLI[cli].EventID;
+                }
             }
             return Guid.Empty;
         }
 
         public Guid IsRecentMobSecCall(string cli)
         {
-            if (m_activeMobSecCallsByCLI.ContainsKey(cli))
+            lock (m_activeMobSecCallsByCLI)
             {
-                if (DateTime.UtcNow.Subtract(m_activeMobSecCallsByCLI[cli].VoiceConnectionTime).TotalMinutes < 60)
+                if (m_activeMobSecCallsByCLI.ContainsKey(cli))
                 {
-                    return m_activeMobSecCallsByCLI[cli].EventID;
+                    if (DateTime.UtcNow.Subtract(m_activeMobSecCallsByCLI[cli].VoiceConnectionTime).TotalMinutes < 60)
+                    {
+                        return m_activeMobSecCallsByCLI[cli].EventID;
+                    }
                 }
             }
             return Guid.Empty;
@@ -102,7 +108,10 @@ namespace RALVONOCore.MobSec
 
         public int NotifyIncomingMobSecCall(string cli, Guid eventGuid)
         {
-            m_activeMobSecCallsByCLI[cli] = new MobSecCallInfo(eventGuid);
+            lock (m_activeMobSecCallsByCLI)
+            {
+                m_activeMobSecCallsByCLI[cli] = new MobSecCallInfo(eventGuid);
+            }
 
             E_SYSTEM_EVENT_CODE createdEvent = E_SYSTEM_EVENT_CODE.SEC_MOBSEC;
 
@@ -127,7 +136,11 @@ namespace RALVONOCore.MobSec
         {
             try
             {
-                KeyValuePair<string, MobSecCallInfo> callInfo = m_activeMobSecCallsByCLI.FirstOrDefault(kvp => kvp.Value.EventID == eventGuid);
+                KeyValuePair<string, MobSecCallInfo> callInfo;
+                lock (m_activeMobSecCallsByCLI)
+                {
+                    callInfo = m_activeMobSecCallsByCLI.FirstOrDefault(kvp => kvp.Value.EventID == eventGuid);
+                }
 
                 if (!callInfo.Equals(new KeyValuePair<string, MobSecCallInfo>()))
                 {
