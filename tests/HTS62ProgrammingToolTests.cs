@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Printing;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using HTS62_Programming_Tool;
@@ -131,6 +134,38 @@ namespace CarePhone.Tests
         }
 
         [Fact]
+        public void PrintedRowsStayAboveTheFooter()
+        {
+            StepPrintDetailList list = new StepPrintDetailList(new HTSCarephoneManager(new HTSCarephone(38), "2057"));
+            list.Steps.Clear();
+            for (int number = 1; number <= 40; number++)
+            {
+                StepPrintDetail step = new StepPrintDetail { Number = number, Label = "Step" };
+                step.Values[0] = new StepPrintDetailValue { Value = string.Join(" ", Enumerable.Repeat("one two three four five six seven eight", 4)) };
+                list.Steps.Add(step);
+            }
+            MethodInfo printPage = typeof(SettingsPrint).GetMethod("doc_PrintPage", BindingFlags.NonPublic | BindingFlags.Instance);
+
+            for (int height = 400; height < 460; height += 4)
+            {
+                using (Bitmap page = new Bitmap(500, height))
+                using (Graphics g = Graphics.FromImage(page))
+                {
+                    g.Clear(Color.White);
+                    Rectangle margins = new Rectangle(35, 35, 430, height - 70);
+                    SettingsPrint print = new SettingsPrint(list, new PrinterSettings(), "print.hts", new[] { "Step", "Value" }, new Dictionary<string, string>());
+                    printPage.Invoke(print, new object[] { null, new PrintPageEventArgs(g, margins, new Rectangle(0, 0, 500, height), new PageSettings()) });
+
+                    // nothing between the last row's limit and the footer
+                    for (int y = margins.Bottom - 37; y < margins.Bottom - 33; y++)
+                    {
+                        Assert.All(Enumerable.Range(0, 500), x => Assert.Equal(Color.White.ToArgb(), page.GetPixel(x, y).ToArgb()));
+                    }
+                }
+            }
+        }
+
+        [Fact]
         public void SecondStartHandsItsFileToTheRunningWindow()
         {
             string first = WriteHtsFile("first.hts", "01", "111111");
@@ -244,6 +279,16 @@ namespace CarePhone.Tests
             Assert.Equal("26", dashed.CMI);
             Assert.Throws<Exception>(() => new IPDeviceInfo("RDISC0\x1EHTS62\x1E" + "26", from));
             Assert.Equal("A1B2C3", HTS62_Programming_Tool.Helper.SerialNumberHelper.Format("A1-B2C3"));
+        }
+
+        [Fact]
+        public void EveryHostOfAWideSubnetIsListed()
+        {
+            IPTool.NetworkInfo network = new IPTool.NetworkInfo { Address = IPAddress.Parse("10.1.2.3"), Mask = IPAddress.Parse("255.255.0.0") };
+            IPAddress[] hosts = network.GetAllNetworkAddress();
+
+            Assert.Equal(65534, hosts.Length);
+            Assert.Equal(new[] { "10.1.0.1", "10.1.200.7", "10.1.255.254" }, new[] { hosts[0], hosts[51206], hosts[65533] }.Select(h => h.ToString()));
         }
 
         [Fact]

@@ -135,7 +135,12 @@ namespace HTS62_Programming_Tool
                 while (m_dataIndex < m_parameters.Steps.Count)
                 {
                     StepPrintDetail step = m_parameters.Steps[m_dataIndex];
-                    if (_y + m_lineHeight > m_maxPageY)
+                    int neededLineCount = 1;
+                    for (int i = 0; i < StepPrintDetail.MAX_SUB_STEP && step.Values[i] != null; i++)
+                    {
+                        neededLineCount = Math.Max(neededLineCount, SplitText(g, fontText, step.Values[i].ToString(), m_stepColumnWidth).Length);
+                    }
+                    if (_y + neededLineCount * m_lineHeight > m_maxPageY)
                     {
                         e.HasMorePages = true;
                         break;

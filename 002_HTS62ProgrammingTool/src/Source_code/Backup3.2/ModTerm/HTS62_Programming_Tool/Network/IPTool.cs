@@ -68,17 +68,16 @@ namespace HTS62_Programming_Tool.Network
                 }
 
                  /* Suppose at the end
-                 min = 10.1.1x.1
-                 max = 10.1.1x.2+
+                 min = 10.1.0.0
+                 max = 10.1.255.255
                  * */
-                byte b1 = minAddressBytes[0];
-                byte b2 = minAddressBytes[1];
-                byte b3 = minAddressBytes[2];
+                uint min = (uint)(minAddressBytes[0] << 24 | minAddressBytes[1] << 16 | minAddressBytes[2] << 8 | minAddressBytes[3]);
+                uint max = (uint)(maxAddressBytes[0] << 24 | maxAddressBytes[1] << 16 | maxAddressBytes[2] << 8 | maxAddressBytes[3]);
                 // First iteration = 1+1 to avoid Network Address
                 // Unless the normal subnet etc
-                for (byte iter4 = (byte)(minAddressBytes[3] + 1); iter4 < maxAddressBytes[3]; iter4++)
+                for (uint iter = min + 1; iter < max; iter++)
                 {
-                    byte[] addressBytes = {b1, b2, b3, iter4};
+                    byte[] addressBytes = {(byte)(iter >> 24), (byte)(iter >> 16), (byte)(iter >> 8), (byte)iter};
                     ips.Add(new IPAddress(addressBytes));
                 }
 
