@@ -1,0 +1,4 @@
+namespace HTS62_Programming_Tool.Network
+{
+	public delegate void DiscoveredItemDelegate(IPDeviceInfo item);
+}
