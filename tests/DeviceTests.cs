@@ -195,7 +195,7 @@ namespace CarePhone.Tests
             Assert.Equal(m_fixture.FactorySettings, m_device.Settings);
         }
 
-        private string Upload(IASyncHTSCommand command, Action<VoiceReflashCommand.SuccessHanlder, VoiceReflashCommand.ErrorHanlder> subscribe)
+        private string Upload(IASyncHTSCommand command, Action<VoiceReflashCommand.SuccessHandler, VoiceReflashCommand.ErrorHandler> subscribe)
         {
             string result = null;
             ManualResetEvent done = new ManualResetEvent(false);

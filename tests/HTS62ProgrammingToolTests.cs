@@ -205,7 +205,7 @@ namespace CarePhone.Tests
             HTSRepository french = new HTSRepository(new HTSCarephone(38), "1036");
             HTSRepository german = new HTSRepository(new HTSCarephone(38), "1031");
 
-            Assert.Equal(new[] { 2057, 1031 }, french.GetAvilablesLanguages());
+            Assert.Equal(new[] { 2057, 1031 }, french.GetAvailableLanguages());
             Assert.Equal("Speaker volume", french.GetSteps().Single(s => s.m_step == 30).m_label);
             Assert.Equal("Lautstärke", german.GetSteps().Single(s => s.m_step == 30).m_label);
             Assert.Equal("Funksender", german.GetTabs()[3]);

@@ -75,7 +75,7 @@ namespace Common
             CompanyName_DirPrefix = dirPrefix;
             foreach (string trace in m_traces.Keys)
             {
-                m_traces[trace].UpdateLogDirectroy();
+                m_traces[trace].UpdateLogDirectory();
             }
         }
 
@@ -84,7 +84,7 @@ namespace Common
             ApplicationName_DirSuffix = DirSuffix;
             foreach (string trace in m_traces.Keys)
             {
-                m_traces[trace].UpdateLogDirectroy();
+                m_traces[trace].UpdateLogDirectory();
             }
         }
 
@@ -351,10 +351,10 @@ namespace Common
         /// </summary>
         public TraceClass()
         {
-            UpdateLogDirectroy();
+            UpdateLogDirectory();
         }
 
-        internal void UpdateLogDirectroy()
+        internal void UpdateLogDirectory()
         {
             string folder = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
 

@@ -47,19 +47,19 @@ namespace HTS62_Programming_Tool
             return result;
         }
 
-        private static uint ComputeCrc32(uint Crc, uint Data)
+        private static uint ComputeCrc32(uint crc, uint data)
         {
-            Crc ^= Data;
+            crc ^= data;
 
             for (int i = 0; i < 32; i++)
             {
-                if ((Crc & 0x80000000) != 0)
-                    Crc = (Crc << 1) ^ 0x04C11DB7;
+                if ((crc & 0x80000000) != 0)
+                    crc = (crc << 1) ^ 0x04C11DB7;
                 else
-                    Crc = Crc << 1;
+                    crc = crc << 1;
             }
 
-            return Crc;
+            return crc;
         }
         #endregion
     }

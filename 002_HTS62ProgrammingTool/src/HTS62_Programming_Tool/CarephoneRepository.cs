@@ -90,15 +90,15 @@ namespace HTS62_Programming_Tool
         /// <summary>
         /// returns the most recent device available in the data folder
         /// </summary>
-        public static byte GetMoreRecentCMI()
+        public static byte GetMostRecentCMI()
         {
-            byte _cmi = 0;
+            byte mostRecentCmi = 0;
             foreach (byte eachCmi in m_discovery.Keys)
             {
-                if (File.Exists(Tools.GetDataDirectory() + "CMI" + eachCmi.ToString("00") + ".dat") && eachCmi > _cmi)
-                    _cmi = eachCmi;
+                if (File.Exists(Tools.GetDataDirectory() + "CMI" + eachCmi.ToString("00") + ".dat") && eachCmi > mostRecentCmi)
+                    mostRecentCmi = eachCmi;
             }
-            return _cmi;
+            return mostRecentCmi;
         }
 
     }

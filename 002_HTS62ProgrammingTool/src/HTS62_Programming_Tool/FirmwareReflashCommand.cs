@@ -16,9 +16,9 @@ namespace HTS62_Programming_Tool
         private readonly string m_filename;
         private readonly string m_keepOptions;
 
-        public event VoiceReflashCommand.ProgressHanlder OnProgress;
-        public event VoiceReflashCommand.ErrorHanlder OnError;
-        public event VoiceReflashCommand.SuccessHanlder OnSuccess;
+        public event VoiceReflashCommand.ProgressHandler OnProgress;
+        public event VoiceReflashCommand.ErrorHandler OnError;
+        public event VoiceReflashCommand.SuccessHandler OnSuccess;
 
         public FirmwareReflashCommand(string filename, bool keepUserAudioMessage, bool keepUserSettings, bool keepFactorySettings)
         {

@@ -30,7 +30,7 @@ namespace HTS62_Programming_Tool
             set { m_repository.CarephoneType = value; }
         }
 
-        public void ChangeRepositoryLanugage(String lcid)
+        public void ChangeRepositoryLanguage(String lcid)
         {
             m_repository = new HTSRepository(m_repository.CarephoneType, lcid);
         }
@@ -73,9 +73,9 @@ namespace HTS62_Programming_Tool
             return m_repository.GetStepsForTab(tabNumber);
         }
 
-        public List<int> GetAvilablesLanguages()
+        public List<int> GetAvailableLanguages()
         {
-            return m_repository.GetAvilablesLanguages();
+            return m_repository.GetAvailableLanguages();
         }
 
 

@@ -125,13 +125,13 @@ namespace HTS62_Programming_Tool
                 }
             }
 
-            ReorderTabsAcordingToRalvonoWebAdmin();
+            ReorderTabsAccordingToRalvonoWebAdmin();
         }
 
         /// <summary>
         /// Reorder the Tabs dictionary according with the definition on RALVONO DB. 
         /// </summary>
-        private void ReorderTabsAcordingToRalvonoWebAdmin()
+        private void ReorderTabsAccordingToRalvonoWebAdmin()
         {
             Dictionary<int, string> sortedTabs = new Dictionary<int, string>();
 
@@ -203,14 +203,14 @@ namespace HTS62_Programming_Tool
             return new Dictionary<int, string>(this.m_tabs);
         }
 
-        public List<int> GetAvilablesLanguages()
+        public List<int> GetAvailableLanguages()
         {
             
 
             return new List<int>(this.m_availableLanguages);
         }
 
-        public bool IsLanguageAvilable(int lcid)
+        public bool IsLanguageAvailable(int lcid)
         {
             return this.m_availableLanguages.Contains(lcid);
         }

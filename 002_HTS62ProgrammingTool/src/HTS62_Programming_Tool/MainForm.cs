@@ -56,7 +56,7 @@ namespace HTS62_Programming_Tool
 
             List<HTSCarephone> carephones = HTSCarephoneManager.GetAvailableCarephones();
             HTSCarephone carephone = carephones.Find(c => c.Version.CMI == Settings.Default.CarephoneType)
-                ?? new HTSCarephone(CarephoneRepository.GetMoreRecentCMI());
+                ?? new HTSCarephone(CarephoneRepository.GetMostRecentCMI());
             foreach (HTSCarephone each in carephones)
             {
                 HTSCarephone type = each;
@@ -100,7 +100,7 @@ namespace HTS62_Programming_Tool
             try
             {
                 m_manager.OpenFile(path);
-                m_manager.ChangeRepositoryLanugage(ParametersLanguage);
+                m_manager.ChangeRepositoryLanguage(ParametersLanguage);
                 m_currentFile = path;
                 ShowParameters();
             }
@@ -144,7 +144,7 @@ namespace HTS62_Programming_Tool
             tabParameters.ResumeLayout();
 
             mnuLanguage.DropDownItems.Clear();
-            foreach (int lcid in m_manager.GetAvilablesLanguages())
+            foreach (int lcid in m_manager.GetAvailableLanguages())
             {
                 int language = lcid;
                 mnuLanguage.DropDownItems.Add(new ToolStripMenuItem(new CultureInfo(lcid).NativeName, null, (sender, e) => ChangeLanguage(language)));
@@ -167,7 +167,7 @@ namespace HTS62_Programming_Tool
             StoreValues();
             Settings.Default.Language = lcid;
             Settings.Default.Save();
-            m_manager.ChangeRepositoryLanugage(lcid.ToString());
+            m_manager.ChangeRepositoryLanguage(lcid.ToString());
             ShowParameters();
         }
 
@@ -426,7 +426,7 @@ namespace HTS62_Programming_Tool
             {
                 m_manager.ReadFileContent(Execute(new ReadUserParametersCommand()).Settings);
                 m_manager.Carephone.SetVersion(m_deviceVersion);
-                m_manager.ChangeRepositoryLanugage(ParametersLanguage);
+                m_manager.ChangeRepositoryLanguage(ParametersLanguage);
                 m_currentFile = string.Empty;
                 ShowParameters();
             });

@@ -9,7 +9,7 @@ namespace HTS62_Programming_Tool
         public ManualIPForm(String lastIP)
         {
             this.InitializeComponent();
-            this.LoadTraductionsTextToControls(this);
+            this.LoadTranslationsTextToControls(this);
             tbxIP.Text = lastIP;
         }
 
@@ -20,16 +20,16 @@ namespace HTS62_Programming_Tool
 
         #region Private Methods
 
-        private void LoadTraductionsTextToControls(System.Windows.Forms.Control parentControl)
+        private void LoadTranslationsTextToControls(System.Windows.Forms.Control parentControl)
         {
             var tagText = parentControl.Tag as string;
             if (tagText != null && MainForm.GetTranslation(tagText) != string.Empty)
                 parentControl.Text = MainForm.GetTranslation(tagText);
             foreach (System.Windows.Forms.Control component in parentControl.Controls)
-                LoadTraductionsTextToControls(component);
+                LoadTranslationsTextToControls(component);
         }
 
-        private void LoadTraductions(System.Windows.Forms.ColumnHeader component)
+        private void LoadTranslations(System.Windows.Forms.ColumnHeader component)
         {
             if (component != null)
             {

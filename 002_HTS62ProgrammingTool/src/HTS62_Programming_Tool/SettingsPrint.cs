@@ -29,7 +29,7 @@ namespace HTS62_Programming_Tool
         private float m_stepColumnWidth;
         private float m_stepLastColumnExtraWidth;
         private int m_stepColumnCount;
-        private string[] m_Headers;
+        private string[] m_headers;
         private float m_printZoneWidth;
         #endregion
 
@@ -43,8 +43,8 @@ namespace HTS62_Programming_Tool
                 m_pageNumber++;
                 if (ConfigurationManager.Properties.Settings.Default.PrintTitle == null || ConfigurationManager.Properties.Settings.Default.PrintHeader == null || ConfigurationManager.Properties.Settings.Default.PrintText == null)
                 {
-                    ConfigurationManager.Properties.Settings.Default.PrintTitle = new Font("Arial", (float)8, FontStyle.Bold);
-                    ConfigurationManager.Properties.Settings.Default.PrintHeader = new Font("Courier New", (float)8, FontStyle.Bold);
+                    ConfigurationManager.Properties.Settings.Default.PrintTitle = new Font("Arial", 8, FontStyle.Bold);
+                    ConfigurationManager.Properties.Settings.Default.PrintHeader = new Font("Courier New", 8, FontStyle.Bold);
                     ConfigurationManager.Properties.Settings.Default.PrintText = new Font("Courier New", 6, FontStyle.Bold);
                     ConfigurationManager.Properties.Settings.Default.Save();
                 }
@@ -117,10 +117,10 @@ namespace HTS62_Programming_Tool
                 float valueHeight = 0;
                 float x = _x;
                 //Draw Table Header
-                for (int i = 0; i < m_stepColumnCount + 1 && i < m_Headers.Count(); i++)
+                for (int i = 0; i < m_stepColumnCount + 1 && i < m_headers.Count(); i++)
                 {
-                    g.DrawString(m_Headers[i], fontHeader, Brushes.Black, x, _y);
-                    float height = g.MeasureString(m_Headers[i], fontHeader).Height;
+                    g.DrawString(m_headers[i], fontHeader, Brushes.Black, x, _y);
+                    float height = g.MeasureString(m_headers[i], fontHeader).Height;
                     if (height > valueHeight)
                     {
                         valueHeight = height;
@@ -312,7 +312,7 @@ namespace HTS62_Programming_Tool
             m_doc.DefaultPageSettings.Margins.Bottom = 35;
             m_doc.DocumentName = currentfileName;
 
-            m_Headers = header;
+            m_headers = header;
         }
         #endregion
 

@@ -24,8 +24,8 @@ namespace HTS62_Programming_Tool
         {
             base.SetResult(result);
 
-            string[] reponses = result.Replace(PROMPT, "").Trim().Split(new char[] { ' ' }, System.StringSplitOptions.RemoveEmptyEntries);
-            this.SystemStatus = int.Parse(reponses[0]);
+            string[] responses = result.Replace(PROMPT, "").Trim().Split(new char[] { ' ' }, System.StringSplitOptions.RemoveEmptyEntries);
+            this.SystemStatus = int.Parse(responses[0]);
         }
     }
 }

@@ -10,7 +10,7 @@ namespace HTS62_Programming_Tool
 {
     class Tools
     {
-        public static List<CultureInfo> GetAvilableCulturesFromResxFiles(string traductionsDirectory)
+        public static List<CultureInfo> GetAvailableCulturesFromResxFiles(string traductionsDirectory)
         {
             List<CultureInfo> cultures = new List<CultureInfo>();
             DirectoryInfo root = new DirectoryInfo(traductionsDirectory);

@@ -24,7 +24,7 @@ namespace HTS62_Programming_Tool
         {
             this.m_tcpController = tcpController;
             this.InitializeComponent();
-            this.LoadTraductionsTextToControls(this);
+            this.LoadTranslationsTextToControls(this);
 
             List<ForceTriggerCommand.Triggers> triggersList = new List<ForceTriggerCommand.Triggers>();
 
@@ -49,7 +49,7 @@ namespace HTS62_Programming_Tool
             this.cbxTriggers.DataSource = triggersList;
         }
 
-        private void LoadTraductionsTextToControls(Control parentControl)
+        private void LoadTranslationsTextToControls(Control parentControl)
         {
             string tag = parentControl.Tag as string;
             if (tag != null && MainForm.GetTranslation(tag) != string.Empty)
@@ -59,7 +59,7 @@ namespace HTS62_Programming_Tool
 
             foreach (Control ctrl in parentControl.Controls)
             {
-                this.LoadTraductionsTextToControls(ctrl);
+                this.LoadTranslationsTextToControls(ctrl);
             }
         }
         #endregion

@@ -11,9 +11,9 @@ namespace HTS62_Programming_Tool
         private int m_firmwareReflashProgressPercentage;
         private Network.TCPController m_tcpController;
 
-        public event ProgressHanlder OnProgress;
-        public event ErrorHanlder OnError;
-        public event SuccessHanlder OnSuccess;
+        public event ProgressHandler OnProgress;
+        public event ErrorHandler OnError;
+        public event SuccessHandler OnSuccess;
 
         public VoiceAndFirmwareReflashCommand(string voiceFilePath, string firmwareFilePath, bool keepUserAudioMessage, bool keepUserSettings, bool keepFactorySettings)
         {
@@ -63,8 +63,8 @@ namespace HTS62_Programming_Tool
             OnError?.Invoke(error);
         }
 
-        public delegate void ErrorHanlder(string error);
-        public delegate void ProgressHanlder(int progress, string status);
-        public delegate void SuccessHanlder();
+        public delegate void ErrorHandler(string error);
+        public delegate void ProgressHandler(int progress, string status);
+        public delegate void SuccessHandler();
     }
 }

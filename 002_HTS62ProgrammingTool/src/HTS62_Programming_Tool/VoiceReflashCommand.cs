@@ -20,9 +20,9 @@ namespace HTS62_Programming_Tool
 
         private String m_filename;
 
-        public event ProgressHanlder OnProgress;
-        public event ErrorHanlder OnError;
-        public event SuccessHanlder OnSuccess;
+        public event ProgressHandler OnProgress;
+        public event ErrorHandler OnError;
+        public event SuccessHandler OnSuccess;
 
         public VoiceReflashCommand(String filename)
         {
@@ -38,7 +38,7 @@ namespace HTS62_Programming_Tool
             {
                 if (OnProgress != null) OnProgress(PROGRESS_DELETE_01, "ReflashLoadingImageFile");
                 // Fetch the voice file...
-                byte[] firmwareFile = File.ReadAllBytes(m_filename);
+                byte[] voiceFile = File.ReadAllBytes(m_filename);
 
                 // Change the response time to "slow"... we need to wait longer in the Tcp...
                 tcpController.SetResponseTimeDuration(100);
@@ -54,12 +54,12 @@ namespace HTS62_Programming_Tool
                 if (OnProgress != null) OnProgress(PROGRESS_DOWNLOAD_STARTED, "VoiceFileDownloading");
 
                 // Go thru the slices 
-                int numSlices = firmwareFile.Length / SLICE_SIZE;
+                int numSlices = voiceFile.Length / SLICE_SIZE;
                 // size of each slice in % of the total remaining 90% of operation...
-                var eachSliceProgressInc = (((float)PROGRESS_DOWNLOAD_STOP - (float)PROGRESS_DOWNLOAD_STARTED) / numSlices);
-                var currProgress = (float)PROGRESS_DOWNLOAD_STARTED;
+                var eachSliceProgressInc = (float)(PROGRESS_DOWNLOAD_STOP - PROGRESS_DOWNLOAD_STARTED) / numSlices;
+                float currProgress = PROGRESS_DOWNLOAD_STARTED;
 
-                foreach (var thisChunk in firmwareFile.Slices(SLICE_SIZE, false))
+                foreach (var thisChunk in voiceFile.Slices(SLICE_SIZE, false))
                 {
                     // push it...
                     tcpController.SendRawData(thisChunk);
@@ -120,14 +120,14 @@ namespace HTS62_Programming_Tool
                 chunk = new byte[SLICE_SIZE];
                 Array.Copy(firmwareFile, currStartIndex, chunk, 0, Math.Min(SLICE_SIZE, firmwareFile.Length - currStartIndex));
                 // Convert it to hex...
-                String base64file = ConvertToASCII(chunk);
+                String hexSlice = ConvertToHex(chunk);
                 // And store the slice...
-                theSlices.Add(base64file);
+                theSlices.Add(hexSlice);
             }
             return theSlices;
         }
 
-        string ConvertToASCII(byte[] ba)
+        string ConvertToHex(byte[] ba)
         {
             StringBuilder hex = new StringBuilder();
             foreach (byte b in ba)
@@ -137,8 +137,8 @@ namespace HTS62_Programming_Tool
 
 
 
-        public delegate void ErrorHanlder(String error);
-        public delegate void ProgressHanlder(int progress, String status);
-        public delegate void SuccessHanlder();
+        public delegate void ErrorHandler(String error);
+        public delegate void ProgressHandler(int progress, String status);
+        public delegate void SuccessHandler();
     }
 }

@@ -127,11 +127,11 @@ namespace HTS62_Programming_Tool.Helpers
             ChangePINCode = 14
         }
 
-        private static readonly Dictionary<DeviceTypeEnum, IEnumerable<ItemMenuEnum>> DictionnaryFeatures = InitializeDevicesFeatures();
+        private static readonly Dictionary<DeviceTypeEnum, IEnumerable<ItemMenuEnum>> DictionaryFeatures = InitializeDevicesFeatures();
 
-        internal static bool IsCompatible(DeviceTypeEnum deviceType, ItemMenuEnum readParameters)
+        internal static bool IsCompatible(DeviceTypeEnum deviceType, ItemMenuEnum itemMenu)
         {
-            return DictionnaryFeatures.ContainsKey(deviceType) && DictionnaryFeatures[deviceType].Contains(readParameters);
+            return DictionaryFeatures.ContainsKey(deviceType) && DictionaryFeatures[deviceType].Contains(itemMenu);
         }
 
         internal static Dictionary<DeviceTypeEnum, IEnumerable<ItemMenuEnum>> InitializeDevicesFeatures()

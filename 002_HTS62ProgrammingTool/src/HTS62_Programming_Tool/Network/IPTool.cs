@@ -52,10 +52,10 @@ namespace HTS62_Programming_Tool.Network
                     return ips.ToArray();
 
 
-                byte[] ipAdressBytes = Address.GetAddressBytes();
+                byte[] ipAddressBytes = Address.GetAddressBytes();
                 byte[] subnetMaskBytes = Mask.GetAddressBytes();
 
-                if (ipAdressBytes.Length != subnetMaskBytes.Length)
+                if (ipAddressBytes.Length != subnetMaskBytes.Length)
                     throw new ArgumentException("Lengths of IP address and subnet mask do not match.");
 
                 List<byte> minAddressBytes = new List<byte>(){0,0,0,0};
@@ -63,8 +63,8 @@ namespace HTS62_Programming_Tool.Network
 
                 for (int i = 0; i < maxAddressBytes.Count; i++)
                 {
-                    minAddressBytes[i] = (byte)(ipAdressBytes[i] & subnetMaskBytes[i]);
-                    maxAddressBytes[i] = (byte)((ipAdressBytes[i] | ((subnetMaskBytes[i] ^ 255))));
+                    minAddressBytes[i] = (byte)(ipAddressBytes[i] & subnetMaskBytes[i]);
+                    maxAddressBytes[i] = (byte)((ipAddressBytes[i] | ((subnetMaskBytes[i] ^ 255))));
                 }
 
                  /* Suppose at the end
@@ -87,7 +87,7 @@ namespace HTS62_Programming_Tool.Network
         }
 
         //Host에서 모든 NetworkInterface의 subnetmask를 넘겨줌
-        private static IPAddress GetNetworkInterfaceMark(IPAddress hostIP)
+        private static IPAddress GetNetworkInterfaceMask(IPAddress hostIP)
         {
             System.Net.NetworkInformation.NetworkInterface[] networkInterfaces = System.Net.NetworkInformation.NetworkInterface.GetAllNetworkInterfaces();
 
@@ -114,7 +114,7 @@ namespace HTS62_Programming_Tool.Network
                 {
                     NetworkInfo ninfo = new NetworkInfo();
                     ninfo.Address = ip;
-                    ninfo.Mask = GetNetworkInterfaceMark(ninfo.Address);
+                    ninfo.Mask = GetNetworkInterfaceMask(ninfo.Address);
                     network.Add(ninfo);
                 }
             }

@@ -502,7 +502,7 @@ namespace HTS62_Programming_Tool.Network
         public void Disconnect()
         {
             m_waitForDisconnectionEvent.Reset();
-            bool _isConnected = m_client != null;
+            bool wasConnected = m_client != null;
             try
             {
                 if (m_client != null)
@@ -516,7 +516,7 @@ namespace HTS62_Programming_Tool.Network
             }
             
             // signal a connection closed in case of a connection opened before
-            if (_isConnected)
+            if (wasConnected)
             {
                 m_waitForDisconnectionEvent.WaitOne(2000);
             }
@@ -647,7 +647,7 @@ namespace HTS62_Programming_Tool.Network
             }
             finally
             {
-                m_timer.Interval = (int)NORMAL_RESPONSE_TIMER_DURATION;
+                m_timer.Interval = NORMAL_RESPONSE_TIMER_DURATION;
             }
         }
 
@@ -675,7 +675,7 @@ namespace HTS62_Programming_Tool.Network
         {
             m_isDisposed = true;
             Disconnect();
-            ((IDisposable)m_client)?.Dispose();
+            m_client?.Dispose();
             m_timer?.Dispose();
         }
 

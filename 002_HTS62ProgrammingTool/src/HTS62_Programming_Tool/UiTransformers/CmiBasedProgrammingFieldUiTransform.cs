@@ -6,7 +6,7 @@ namespace HTS62_Programming_Tool.UiTransformers
     {
         public static void ApplyAllTransformations(ref HTSProgrammingField forPrgmField, int withCmiVersion)
         {
-            if (withCmiVersion >= 38)
+            if (withCmiVersion >= CmiVersionsType.CmiVersion38)
             {
                 RecipientsUiBlocksSeparatorsTransformer.Apply(ref forPrgmField);
                 ConnectivitySipScaipBlockSeparatorsUiTransformer.Apply(ref forPrgmField);

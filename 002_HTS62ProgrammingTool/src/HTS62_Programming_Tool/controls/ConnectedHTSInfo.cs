@@ -73,7 +73,6 @@ namespace HTS62_Programming_Tool.controls
                 tbxHWVersion.Text = (DeviceInfo != null ? htsVersion.HardwareVersion : "");
                 tbxMACAddress.Text = (DeviceInfo != null ? htsVersion.MacAddress : "");
                 tbxVoiceFileVersion.Text = (DeviceInfo != null ? htsVersion.VoiceFile : "");
-                tbxVoiceFileVersion.Text = (DeviceInfo != null ? htsVersion.VoiceFile : "");
                 tbxPaired.Text = (DeviceInfo != null ? htsVersion.SerialPaired : "");
                 tbxLanguagePack.Text = DeviceInfo != null ? htsVersion.LanguagePack : "";
                 if (DeviceInfo != null && !string.IsNullOrEmpty(htsVersion.SerialPaired))
@@ -89,7 +88,6 @@ namespace HTS62_Programming_Tool.controls
             {
                 tbxHWVersion.Text = "";
                 tbxMACAddress.Text = "";
-                tbxVoiceFileVersion.Text = "";
                 tbxVoiceFileVersion.Text = "";
                 tbxPaired.Text = "";
                 tbxLanguagePack.Text = "";
@@ -118,7 +116,7 @@ namespace HTS62_Programming_Tool.controls
                 return;
 
             DeviceInfo = ipdevice;
-            tbxFWVersion.Text = DeviceInfo != null ? ipdevice.FWVersion : ""; ;
+            tbxFWVersion.Text = DeviceInfo != null ? ipdevice.FWVersion : "";
             tbxSerialNumber.Text = DeviceInfo != null ? ipdevice.Serial : "";
             tbxDeviceName.Text = DeviceInfo != null ? ipdevice.DeviceName : "";
             tbxBoxIP.Text = (DeviceInfo != null && ipdevice.IPAddress != null) ? ipdevice.IPAddress.ToString() : "";
