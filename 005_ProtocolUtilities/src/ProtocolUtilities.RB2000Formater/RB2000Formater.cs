@@ -9,10 +9,10 @@ namespace ProtocolUtilities.RB2000
 {
     public class RB2000Formater : ProtocolTool
     {
-        private RB2000XmlConfig XmlConfig;
+        private RB2000XmlConfig _xmlConfig;
         private bool _xmlBased;
         private bool _forceTypeAsItIs;
-        private bool _forSDCardOuputOfHTS62_2AndAbove;
+        private bool _forSDCardOutputOfHTS62_2AndAbove;
         private byte _compatibilityModeIdentifier;
         private bool _allowRFPendantsDeletionUsingEmptyString;
         private bool _allowRFPendantsDeletionUsingA;
@@ -23,8 +23,8 @@ namespace ProtocolUtilities.RB2000
         {
             _xmlBased = xmlBased;
             _compatibilityModeIdentifier = 0x00;
-            _forSDCardOuputOfHTS62_2AndAbove = false;
-            XmlConfig = new RB2000XmlDefaultConfig();
+            _forSDCardOutputOfHTS62_2AndAbove = false;
+            _xmlConfig = new RB2000XmlDefaultConfig();
         }
 
         public RB2000Formater(bool xmlBased, bool allowRfPendantsDeletionUsingEmptyString)
@@ -43,7 +43,7 @@ namespace ProtocolUtilities.RB2000
         public RB2000Formater(byte compatibilityModeIdentifier)
             :this(false)
         {
-            _forSDCardOuputOfHTS62_2AndAbove = true;
+            _forSDCardOutputOfHTS62_2AndAbove = true;
             _compatibilityModeIdentifier = compatibilityModeIdentifier;
         }
 
@@ -62,21 +62,21 @@ namespace ProtocolUtilities.RB2000
 
         public void SetXmlConfig(RB2000XmlConfig config)
         {
-            XmlConfig = config;
+            _xmlConfig = config;
         }
 
         public RB2000XmlConfig GetXmlConfig()
         {
-            return XmlConfig;
+            return _xmlConfig;
         }
 
         /// <summary>
-        /// Method used to modify <seealso cref="RB2000Formater"/> object XmlConfig parameter. When called,
+        /// Method used to modify <seealso cref="RB2000Formater"/> object _xmlConfig parameter. When called,
         /// method uses short address based XML format.
         /// </summary>
         public void UseShortConfig()
         {
-            XmlConfig = new RB2000XmlShortConfig();
+            _xmlConfig = new RB2000XmlShortConfig();
         }
 
         public void ForceTypeAsItIs(bool val)
@@ -180,7 +180,7 @@ namespace ProtocolUtilities.RB2000
         private List<string> FinalizeOutputFormat(List<List<byte>> packets)
         {
             List<string> result = new List<string>();
-            if (_forSDCardOuputOfHTS62_2AndAbove)
+            if (_forSDCardOutputOfHTS62_2AndAbove)
             {
                 if (_compatibilityModeIdentifier > 0 )
                 {
@@ -204,7 +204,7 @@ namespace ProtocolUtilities.RB2000
         {
             int packetSize = packet.Count;
             packet.Insert(0, (byte)(packetSize + 1));
-            if(_forSDCardOuputOfHTS62_2AndAbove) //when out RB2000 file is for SD card
+            if(_forSDCardOutputOfHTS62_2AndAbove) //when out RB2000 file is for SD card
             {
                 if (lastPacket)
                 {
@@ -246,10 +246,10 @@ namespace ProtocolUtilities.RB2000
             XmlDocument doc = new XmlDocument();
             doc.XmlResolver = null; //this is to avoid automatically urls to be parsed as xml urls. if this is not included, error is generated if xml data contan urls.
             doc.InnerXml = "<root>" + xmlData + "</root>";
-            XmlNodeList listOfNodes = doc.SelectNodes(XmlConfig.GenerateValuePath());
+            XmlNodeList listOfNodes = doc.SelectNodes(_xmlConfig.GenerateValuePath());
             foreach (XmlNode node in listOfNodes)
             {
-                string strAddress = node.Attributes[XmlConfig.ValueNode.AddrAttribute].Value;
+                string strAddress = node.Attributes[_xmlConfig.ValueNode.AddrAttribute].Value;
                 string strValue = node.InnerText;
 
                 string strStep = "";
@@ -261,7 +261,7 @@ namespace ProtocolUtilities.RB2000
                 if (node.NextSibling != null)
                 {
                     //check if next node belongs to the same step with substep other than 00
-                    string nextAddress = node.NextSibling.Attributes[XmlConfig.ValueNode.AddrAttribute].Value;
+                    string nextAddress = node.NextSibling.Attributes[_xmlConfig.ValueNode.AddrAttribute].Value;
                     string strNextStep = "";
                     string strNextSubStep = "";
                     ExtractStepSubStep(nextAddress, ref strNextStep, ref strNextSubStep);
@@ -297,9 +297,9 @@ namespace ProtocolUtilities.RB2000
 
         protected void ExtractStepSubStep(string address, ref string step, ref string subStep)
         {
-            if (address.StartsWith(XmlConfig.ValueNode.AddrValuePrefix))
+            if (address.StartsWith(_xmlConfig.ValueNode.AddrValuePrefix))
             {
-                address = address.Remove(0, XmlConfig.ValueNode.AddrValuePrefix.Length);
+                address = address.Remove(0, _xmlConfig.ValueNode.AddrValuePrefix.Length);
             }
 
             if (address.Contains("A") || address.Contains("a"))
@@ -330,7 +330,7 @@ namespace ProtocolUtilities.RB2000
             {
                 checksum += packet[i];
             }
-            packet.Add((byte)checksum);
+            packet.Add(checksum);
 
             packet.Add(0x16);
         }
@@ -445,7 +445,7 @@ namespace ProtocolUtilities.RB2000
                         if (nextStep == step && nextSubStep == 1)  
                         {
                             string strCSM = RB2000Data.Format(nextDataValue, nextType);
-                            Tools.AddXmlValueWithConfig(step, subStep, "7A" + strCSM, xmlData, false, XmlConfig.ValueNode, "\n");
+                            Tools.AddXmlValueWithConfig(step, subStep, "7A" + strCSM, xmlData, false, _xmlConfig.ValueNode, "\n");
                             continue;
 
                         }
@@ -503,8 +503,8 @@ namespace ProtocolUtilities.RB2000
                     }
 
                     
-                    string v = RB2000Data.Format(dataValue, type);
-                    Tools.AddXmlValueWithConfig(step, subStep, v, xmlData, false, XmlConfig.ValueNode, "\n");
+                    string formattedValue = RB2000Data.Format(dataValue, type);
+                    Tools.AddXmlValueWithConfig(step, subStep, formattedValue, xmlData, false, _xmlConfig.ValueNode, "\n");
                 }
                 catch (Exception)
                 {
@@ -528,10 +528,9 @@ namespace ProtocolUtilities.RB2000
 
         private void AddValue(List<byte> byteArray, string value)
         {
-            string ss = value;
-            for (int i = 0; i < ss.Length; i++)
+            for (int i = 0; i < value.Length; i++)
             {
-                char ch = ss[i];
+                char ch = value[i];
                 switch (ch) 
                 {
                     case 'A':
@@ -577,10 +576,10 @@ namespace ProtocolUtilities.RB2000
             XmlDocument doc = new XmlDocument();
             doc.XmlResolver = null; //this is to avoid automatically urls to be parsed as xml urls. if this is not included, error is generated if xml data contan urls.
             doc.InnerXml = "<root>" + xmlData + "</root>";
-            XmlNodeList listOfNodes = doc.SelectNodes(XmlConfig.GenerateValuePath());
+            XmlNodeList listOfNodes = doc.SelectNodes(_xmlConfig.GenerateValuePath());
             foreach (XmlNode node in listOfNodes)
             {
-                string strAddress = node.Attributes[XmlConfig.ValueNode.AddrAttribute].Value;
+                string strAddress = node.Attributes[_xmlConfig.ValueNode.AddrAttribute].Value;
 
                 string strStep = "";
                 string strSubStep = "";
@@ -592,7 +591,7 @@ namespace ProtocolUtilities.RB2000
                 if (node.PreviousSibling != null)
                 {
                     //check if previous node belongs to the same step
-                    string nextAddress = node.PreviousSibling.Attributes[XmlConfig.ValueNode.AddrAttribute].Value;
+                    string nextAddress = node.PreviousSibling.Attributes[_xmlConfig.ValueNode.AddrAttribute].Value;
                     string strNextStep = "";
                     string strNextSubStep = "";
                     ExtractStepSubStep(nextAddress, ref strNextStep, ref strNextSubStep);
@@ -621,8 +620,6 @@ namespace ProtocolUtilities.RB2000
         public string[] ToTAFPPRaw(int recommendedMessageSize)
         {
             //1. create xml data
-            CreateXMLData();
-
             string xmlData = CreateXMLData();
 
             List<string> result = new List<string>();
@@ -632,10 +629,10 @@ namespace ProtocolUtilities.RB2000
             XmlDocument doc = new XmlDocument();
             doc.XmlResolver = null; //this is to avoid automatically urls to be parsed as xml urls. if this is not included, error is generated if xml data contan urls.
             doc.InnerXml = "<root>" + xmlData + "</root>";
-            XmlNodeList listOfNodes = doc.SelectNodes(XmlConfig.GenerateValuePath());
+            XmlNodeList listOfNodes = doc.SelectNodes(_xmlConfig.GenerateValuePath());
             foreach (XmlNode node in listOfNodes)
             {
-                string strAddress = node.Attributes[XmlConfig.ValueNode.AddrAttribute].Value;
+                string strAddress = node.Attributes[_xmlConfig.ValueNode.AddrAttribute].Value;
                 string strValue = node.InnerText;
 
                 string strStep = "";
@@ -656,7 +653,7 @@ namespace ProtocolUtilities.RB2000
                     {
                         if (node.NextSibling != null && prevNode.NextSibling != null)
                         {
-                            string nextAddress = prevNode.NextSibling.Attributes[XmlConfig.ValueNode.AddrAttribute].Value;
+                            string nextAddress = prevNode.NextSibling.Attributes[_xmlConfig.ValueNode.AddrAttribute].Value;
                             string nextValue = prevNode.NextSibling.InnerText;
                             string strNextSubStep = "";
 

@@ -140,16 +140,16 @@ namespace ProtocolUtilities.RB2000
         /// <returns></returns>
         public static E_SYSTEM_EVENT_CODE ConvertToSEC(byte eType, byte address, byte additional, out bool withSL)
         {
-            E_SYSTEM_EVENT_CODE SEC = (E_SYSTEM_EVENT_CODE)100;
+            E_SYSTEM_EVENT_CODE SEC = E_SYSTEM_EVENT_CODE.SEC_EMERGENCY_GENERAL;
             withSL = true;
 
             switch (eType)
             {
                 case 50:
-                    SEC = (E_SYSTEM_EVENT_CODE)900;
+                    SEC = E_SYSTEM_EVENT_CODE.SEC_MAINS_FAILURE;
                     break;
                 case 51:
-                    SEC = (E_SYSTEM_EVENT_CODE)922;
+                    SEC = E_SYSTEM_EVENT_CODE.SEC_BATTERY_DEFECTIVE;
                     withSL = false;
                     if (address == (byte)2)
                     {
@@ -158,40 +158,40 @@ namespace ProtocolUtilities.RB2000
                             SEC = (E_SYSTEM_EVENT_CODE)(850 + c + 10 * ((address & 3) & 1));
                         else
                         {
-                            SEC = (E_SYSTEM_EVENT_CODE)130;
+                            SEC = E_SYSTEM_EVENT_CODE.SEC_RADIO_BUTTON;
                             withSL = true;
                         }
                     }
                     break;
                 case 53:
-                    SEC = (E_SYSTEM_EVENT_CODE)940;
+                    SEC = E_SYSTEM_EVENT_CODE.SEC_PSTN_LINE_ERROR;
                     withSL = false;
                     break;
                 case 54:
-                    SEC = (E_SYSTEM_EVENT_CODE)941;
+                    SEC = E_SYSTEM_EVENT_CODE.SEC_PSTN_LINE_RESTORED;
                     withSL = false;
                     break;
                 case 55:
-                    SEC = (E_SYSTEM_EVENT_CODE)930;
+                    SEC = E_SYSTEM_EVENT_CODE.SEC_BATTERY_EMPTY_LAST;
                     withSL = false;
                     break;
                 case 57:
-                    SEC = (E_SYSTEM_EVENT_CODE)931;
+                    SEC = E_SYSTEM_EVENT_CODE.SEC_POWER_UP;
                     break;
                 case 74:
-                    SEC = (E_SYSTEM_EVENT_CODE)600;
+                    SEC = E_SYSTEM_EVENT_CODE.SEC_ACTIVITY_MONITOR;
                     break;
                 case 75:
                     switch (address)
                     {
                         case 0x00:
-                            SEC = (E_SYSTEM_EVENT_CODE)220;
+                            SEC = E_SYSTEM_EVENT_CODE.SEC_FIRE_ALARM;
                             break;
                         case 0x01:
-                            SEC = (E_SYSTEM_EVENT_CODE)221;
+                            SEC = E_SYSTEM_EVENT_CODE.SEC_FIRE_EXTERNAL_INPUT;
                             break;
                         default:
-                            SEC = (E_SYSTEM_EVENT_CODE)220;
+                            SEC = E_SYSTEM_EVENT_CODE.SEC_FIRE_ALARM;
                             break;
                     }
                     break;
@@ -199,7 +199,7 @@ namespace ProtocolUtilities.RB2000
                     switch (address)
                     {
                         case 0x01:
-                            SEC = (E_SYSTEM_EVENT_CODE)320;
+                            SEC = E_SYSTEM_EVENT_CODE.SEC_INTRUSION_EXTERNAL_INPUT;
                             break;
                         case 0x02:
                             SEC = (E_SYSTEM_EVENT_CODE)(280 + (additional & 0x0F));
@@ -208,19 +208,19 @@ namespace ProtocolUtilities.RB2000
                             SEC = (E_SYSTEM_EVENT_CODE)(290 + (additional & 0x0F));
                             break;
                         default:
-                            SEC = (E_SYSTEM_EVENT_CODE)280;
+                            SEC = E_SYSTEM_EVENT_CODE.SEC_INTRUSION_ALARM;
                             break;
                     }
                     break;
                 case 73:
-                    SEC = (E_SYSTEM_EVENT_CODE)101;
+                    SEC = E_SYSTEM_EVENT_CODE.SEC_EMERGENCY_BUTTON;
                     switch (address)
                     {
                         case 0x00:
-                            SEC = (E_SYSTEM_EVENT_CODE)101;
+                            SEC = E_SYSTEM_EVENT_CODE.SEC_EMERGENCY_BUTTON;
                             break;
                         case 0x01:
-                            SEC = (E_SYSTEM_EVENT_CODE)190;
+                            SEC = E_SYSTEM_EVENT_CODE.SEC_EXTERNAL_ALARM_INPUT;
                             break;
                         case 0x02:
                         case 0x03:
@@ -253,67 +253,67 @@ namespace ProtocolUtilities.RB2000
                     }
                     break;
                 case 98:
-                    SEC = (E_SYSTEM_EVENT_CODE)210;
+                    SEC = E_SYSTEM_EVENT_CODE.SEC_PERSONAL_SIGN_IN;
                     break;
                 case 99:
-                    SEC = (E_SYSTEM_EVENT_CODE)211;
+                    SEC = E_SYSTEM_EVENT_CODE.SEC_PERSONAL_SIGN_OUT;
                     break;
                 case 103:
-                    SEC = (E_SYSTEM_EVENT_CODE)108;
+                    SEC = E_SYSTEM_EVENT_CODE.SEC_MESSAGE_1;
                     break;
                 case 104:
-                    SEC = (E_SYSTEM_EVENT_CODE)109;
+                    SEC = E_SYSTEM_EVENT_CODE.SEC_MESSAGE_2;
                     break;
                 case 105:
-                    SEC = (E_SYSTEM_EVENT_CODE)955;
+                    SEC = E_SYSTEM_EVENT_CODE.SEC_TECHNICAL_FAULT;
                     withSL = false;
                     break;
                 case 112:
-                    SEC = (E_SYSTEM_EVENT_CODE)390;
+                    SEC = E_SYSTEM_EVENT_CODE.SEC_REMOTE_PROG_REQUEST;
                     break;
                 case 113:
-                    SEC = (E_SYSTEM_EVENT_CODE)201;
+                    SEC = E_SYSTEM_EVENT_CODE.SEC_SIGN_OUT;
                     break;
                 case 114:
-                    SEC = (E_SYSTEM_EVENT_CODE)170;
+                    SEC = E_SYSTEM_EVENT_CODE.SEC_SERVICE_CALL;
                     break;
                 case 115:
-                    SEC = (E_SYSTEM_EVENT_CODE)102;
+                    SEC = E_SYSTEM_EVENT_CODE.SEC_REPEATED_ALARM;
                     break;
                 case 116:
-                    SEC = (E_SYSTEM_EVENT_CODE)956;
+                    SEC = E_SYSTEM_EVENT_CODE.SEC_TECHNICAL_FAULT_RESOLVED;
                     withSL = false;
                     break;
                 case 118:
-                    SEC = (E_SYSTEM_EVENT_CODE)1200;
+                    SEC = E_SYSTEM_EVENT_CODE.SEC_COMBINED_ALARM;
                     break;
                 case 120:
-                    SEC = (E_SYSTEM_EVENT_CODE)1010;
+                    SEC = E_SYSTEM_EVENT_CODE.SEC_RF_ALIVE;
                     if (address == 0x02 && additional > 0 && additional <= 10)
                         SEC = (E_SYSTEM_EVENT_CODE)(1010 + additional);
                     break;
                 case 121:
-                    SEC = (E_SYSTEM_EVENT_CODE)500;
+                    SEC = E_SYSTEM_EVENT_CODE.SEC_TEST_CALL;
                     withSL = false;
                     break;
                 case 122:
-                    SEC = (E_SYSTEM_EVENT_CODE)800;
+                    SEC = E_SYSTEM_EVENT_CODE.SEC_RADIO_JAMMING;
                     withSL = false;
                     break;
                 case 123:
-                    SEC = (E_SYSTEM_EVENT_CODE)810;
+                    SEC = E_SYSTEM_EVENT_CODE.SEC_RADIO_ALIVE;
                     withSL = false;
                     if (additional > 0 && additional <= 25)
                         SEC = (E_SYSTEM_EVENT_CODE)(810 + (additional & 0x0F) + 10 * ((address & 3) & 1));
                     else
-                        SEC = (E_SYSTEM_EVENT_CODE)810;
+                        SEC = E_SYSTEM_EVENT_CODE.SEC_RADIO_ALIVE;
                     break;
                 case 125:
-                    SEC = (E_SYSTEM_EVENT_CODE)700;
+                    SEC = E_SYSTEM_EVENT_CODE.SEC_REGISTRATION_CALL;
                     withSL = false;
                     break;
                 case 128:
-                    SEC = (E_SYSTEM_EVENT_CODE)100;
+                    SEC = E_SYSTEM_EVENT_CODE.SEC_EMERGENCY_GENERAL;
                     withSL = true;
                     if (address == 0x02)  // with forward and reflected power
                     {
@@ -363,38 +363,38 @@ namespace ProtocolUtilities.RB2000
                     }
                     break;
                 case 144:
-                    SEC = (E_SYSTEM_EVENT_CODE)950;
+                    SEC = E_SYSTEM_EVENT_CODE.SEC_TECHNICAL_ALARM;
                     withSL = false;
                     break;
                 case 145:
-                    SEC = (E_SYSTEM_EVENT_CODE)951;
+                    SEC = E_SYSTEM_EVENT_CODE.SEC_RESET_ALARM;
                     withSL = false;
                     break;
                 case 146:
-                    SEC = (E_SYSTEM_EVENT_CODE)936;
+                    SEC = E_SYSTEM_EVENT_CODE.SEC_GSM_LINE_ERROR;
                     withSL = false;
                     break;
                 case 147:
-                    SEC = (E_SYSTEM_EVENT_CODE)937;
+                    SEC = E_SYSTEM_EVENT_CODE.SEC_GSM_LINE_RESTORED;
                     withSL = false;
                     break;
                 case 148:
-                    SEC = (E_SYSTEM_EVENT_CODE)938;
+                    SEC = E_SYSTEM_EVENT_CODE.SEC_IP_LINE_ERROR;
                     withSL = false;
                     break;
                 case 149:
-                    SEC = (E_SYSTEM_EVENT_CODE)939;
+                    SEC = E_SYSTEM_EVENT_CODE.SEC_IP_LINE_RESTORED;
                     withSL = false;
                     break;
                 case 178:
-                    SEC = (E_SYSTEM_EVENT_CODE)910;
+                    SEC = E_SYSTEM_EVENT_CODE.SEC_MAINS_RESTORED;
                     withSL = false;
                     break;
                 case 241:
-                    SEC = (E_SYSTEM_EVENT_CODE)200;
+                    SEC = E_SYSTEM_EVENT_CODE.SEC_SIGN_IN;
                     break;
                 case 243:
-                    SEC = (E_SYSTEM_EVENT_CODE)720;
+                    SEC = E_SYSTEM_EVENT_CODE.SEC_CONFIRMATION_CALL;
                     break;
                 default:
                     break;
@@ -443,20 +443,20 @@ namespace ProtocolUtilities.RB2000
         {
             return Format(this.m_value, this._type);
         }
-        public static string Format(string value, RB2000DeviceDriverEnum.StepType _type)
+        public static string Format(string value, RB2000DeviceDriverEnum.StepType type)
         {
             value = value.Replace("<", "");
             value = value.Replace(">", "");
             string ret = "";
-            switch (_type)
+            switch (type)
             {
                 case RB2000DeviceDriverEnum.StepType.ST001_General:
                     ret = (value == "" ? "0" : value);
                     break;
 
                 case RB2000DeviceDriverEnum.StepType.ST002_PhoneNumer:
-                    int cpt2 = value.Length;
-                    for (int i = 0; i < cpt2; ++i)
+                    int length = value.Length;
+                    for (int i = 0; i < length; ++i)
                     {
                         switch (value[i])
                         {
@@ -492,15 +492,15 @@ namespace ProtocolUtilities.RB2000
                     break;
 
                 case RB2000DeviceDriverEnum.StepType.ST004_BCD:
-                    short tmp = 0;
-                    short.TryParse(value, out tmp);
-                    ret = tmp.ToString("00").Substring(0, 2);
+                    short bcdValue = 0;
+                    short.TryParse(value, out bcdValue);
+                    ret = bcdValue.ToString("00").Substring(0, 2);
                     break;
 
                 case RB2000DeviceDriverEnum.StepType.ST005_BitField:
-                    long tmp2 = 0;
-                    long.TryParse(value, out tmp2);
-                    if (tmp2 == 0)
+                    long bitField = 0;
+                    long.TryParse(value, out bitField);
+                    if (bitField == 0)
                     {
                         ret = "A";
                     }
@@ -508,7 +508,7 @@ namespace ProtocolUtilities.RB2000
                     {
                         for (byte j = 0; j <= 9; j++)
                         {
-                            if ((tmp2 & (1 << j)) != 0)
+                            if ((bitField & (1 << j)) != 0)
                             {
                                 if (10 == (j + 1)) ret += "0";
                                 else ret += (j + 1).ToString();
@@ -523,9 +523,9 @@ namespace ProtocolUtilities.RB2000
                     else
                     {
                         value = Tools.StringMaxSize(value, 8);
-                        int tmp3 = Int32.Parse(value, System.Globalization.NumberStyles.AllowLeadingWhite);
+                        int fufiCode = Int32.Parse(value, System.Globalization.NumberStyles.AllowLeadingWhite);
                         ret = value;
-                        if (tmp3 != 0)
+                        if (fufiCode != 0)
                         {
                             if (ret.Length > 5)
                             {
@@ -542,16 +542,16 @@ namespace ProtocolUtilities.RB2000
 
                 case RB2000DeviceDriverEnum.StepType.ST007_6DigitsDeviceNumber:
                     value = Tools.StringMaxSize(value, 6);
-                    int tmp33 = 0;
-                    Int32.TryParse(value, out tmp33);
-                    ret = tmp33.ToString("000000");
+                    int deviceNumber = 0;
+                    Int32.TryParse(value, out deviceNumber);
+                    ret = deviceNumber.ToString("000000");
                     break;
 
                 case RB2000DeviceDriverEnum.StepType.ST008_12DigitsDeviceNumber:
                     value = Tools.StringMaxSize(value, 12);
-                    long tmp23 = 0;
-                    long.TryParse(value, out tmp23);
-                    ret = tmp23.ToString();
+                    long longDeviceNumber = 0;
+                    long.TryParse(value, out longDeviceNumber);
+                    ret = longDeviceNumber.ToString();
                     break;
 
                 case RB2000DeviceDriverEnum.StepType.ST009_32DigitsDeviceNumber_RBIP:
@@ -559,9 +559,9 @@ namespace ProtocolUtilities.RB2000
                     break;
 
                 case RB2000DeviceDriverEnum.StepType.ST011_HTS5xAndHTS3100xxBCDFormat:
-                    int tmp4 = 0;
-                    Int32.TryParse(value, out tmp4);
-                    ret = tmp4.ToString("00").Substring(0, 2);
+                    int bcdValue5x = 0;
+                    Int32.TryParse(value, out bcdValue5x);
+                    ret = bcdValue5x.ToString("00").Substring(0, 2);
                     break;
 
                 case RB2000DeviceDriverEnum.StepType.ST012_Step80_89SpecificHandling:
@@ -605,9 +605,9 @@ namespace ProtocolUtilities.RB2000
                     else
                     {
                         value = Tools.StringMaxSize(value, 5);
-                        int tmp5 = Int32.Parse(value, System.Globalization.NumberStyles.AllowLeadingWhite);
+                        int limitedFufiCode = Int32.Parse(value, System.Globalization.NumberStyles.AllowLeadingWhite);
                         ret = value;
-                        if (tmp5 != 0)
+                        if (limitedFufiCode != 0)
                         {
                             ret = ret.PadLeft(5, '0');
                         }
@@ -653,14 +653,14 @@ namespace ProtocolUtilities.RB2000
                     break;
 
                 case RB2000DeviceDriverEnum.StepType.ST019_OwnPhoneNumber:
-                    ret = ProtocolUtilities.common.Tools.keepOnlyDigits(value);
+                    ret = Tools.keepOnlyDigits(value);
                     ret = Tools.StringMaxSize(ret, 22);
                     ret = (ret == string.Empty) ? "A" : ret;
                     break;
 
                 // media type, 2 digits
                 case RB2000DeviceDriverEnum.StepType.ST020_ForceProtocolType2DigitsMediaTypeUsed:
-                    ret = ProtocolUtilities.common.Tools.keepOnlyDigits(value);
+                    ret = Tools.keepOnlyDigits(value);
                     ret = Tools.StringMaxSize(ret, 2);
                     int mediaType = 0;
                     Int32.TryParse(ret, out mediaType);
@@ -678,8 +678,7 @@ namespace ProtocolUtilities.RB2000
                     {
                         if (c >= 32 && c <= 126)  //Fully allowed Chars
                         {
-                            int tmpI = (int)c;
-                            ret += tmpI.ToString("000");
+                            ret += ((int)c).ToString("000");
                         }                       
                     }
 
@@ -736,17 +735,17 @@ namespace ProtocolUtilities.RB2000
             return IsValidIntern(m_value, _type);
         }
 
-        private static bool IsValidIntern(string m_value, RB2000DeviceDriverEnum.StepType _type)
+        private static bool IsValidIntern(string value, RB2000DeviceDriverEnum.StepType type)
         {
-            switch (_type)
+            switch (type)
             {
                 case RB2000DeviceDriverEnum.StepType.ST001_General:
-                    return IsValueComposedOfDigits(m_value, 1);
+                    return IsValueComposedOfDigits(value, 1);
 
                 case RB2000DeviceDriverEnum.StepType.ST002_PhoneNumer:
                 case RB2000DeviceDriverEnum.StepType.ST013_HTS3000PhoneNumber:
-                    if (m_value.Length > 22) return false;
-                    foreach (char c in m_value)
+                    if (value.Length > 22) return false;
+                    foreach (char c in value)
                     {
                         if (!Char.IsDigit(c) &&
                             c != 'b' && c != 'B' && c != 'd' && c != 'D' && c != '#')
@@ -758,34 +757,34 @@ namespace ProtocolUtilities.RB2000
                 case RB2000DeviceDriverEnum.StepType.ST003_AudioMessage:
                     return true;
                 case RB2000DeviceDriverEnum.StepType.ST004_BCD:
-                    return IsValueComposedOfDigits(m_value, 2);
+                    return IsValueComposedOfDigits(value, 2);
                 case RB2000DeviceDriverEnum.StepType.ST005_BitField:
-                    return IsValueComposedOfDigits(m_value, 10);
+                    return IsValueComposedOfDigits(value, 10);
                 case RB2000DeviceDriverEnum.StepType.ST006_FufiCode:
-                    return IsValueComposedOfDigits(m_value, 8) || m_value.Equals("A", System.StringComparison.OrdinalIgnoreCase);
+                    return IsValueComposedOfDigits(value, 8) || value.Equals("A", System.StringComparison.OrdinalIgnoreCase);
                 case RB2000DeviceDriverEnum.StepType.ST007_6DigitsDeviceNumber:
-                    return IsValueComposedOfDigits(m_value, 6);
+                    return IsValueComposedOfDigits(value, 6);
                 case RB2000DeviceDriverEnum.StepType.ST008_12DigitsDeviceNumber:
-                    return IsValueComposedOfDigits(m_value, 12);
+                    return IsValueComposedOfDigits(value, 12);
                 case RB2000DeviceDriverEnum.StepType.ST009_32DigitsDeviceNumber_RBIP:
-                    return Type09DeviceNumberLength32Constraints.IsValid(m_value);
+                    return Type09DeviceNumberLength32Constraints.IsValid(value);
                 case RB2000DeviceDriverEnum.StepType.ST011_HTS5xAndHTS3100xxBCDFormat:
-                    return IsValueComposedOfDigits(m_value, 2);
+                    return IsValueComposedOfDigits(value, 2);
                 case RB2000DeviceDriverEnum.StepType.ST012_Step80_89SpecificHandling:
-                    return (IsValueComposedOfDigits(m_value, 1) || m_value == "d" || m_value == "D" || m_value == "b" || m_value == "B");
+                    return (IsValueComposedOfDigits(value, 1) || value == "d" || value == "D" || value == "b" || value == "B");
                 case RB2000DeviceDriverEnum.StepType.ST014_FufiCode5DigitsLimited:
-                    return IsValueComposedOfDigits(m_value, 5);
+                    return IsValueComposedOfDigits(value, 5);
                 case RB2000DeviceDriverEnum.StepType.ST015_PinCode:
-                    return IsValueComposedOfDigits(m_value, 6);
+                    return IsValueComposedOfDigits(value, 6);
                 case RB2000DeviceDriverEnum.StepType.ST016_IPAddress:
-                    return IsValueComposedOfDigits(m_value, 12);
+                    return IsValueComposedOfDigits(value, 12);
                 case RB2000DeviceDriverEnum.StepType.ST017_IPTestCall:
-                    return IsValueComposedOfDigits(m_value, 3);
+                    return IsValueComposedOfDigits(value, 3);
                 case RB2000DeviceDriverEnum.StepType.ST018_SIMPinCode:
-                    return IsValueComposedOfDigits(m_value, 8);
+                    return IsValueComposedOfDigits(value, 8);
                 case RB2000DeviceDriverEnum.StepType.ST019_OwnPhoneNumber:
-                    if (m_value.Length > 22) return false;
-                    foreach (char c in m_value)
+                    if (value.Length > 22) return false;
+                    foreach (char c in value)
                     {
                         if (!Char.IsDigit(c))
                         {
@@ -794,11 +793,11 @@ namespace ProtocolUtilities.RB2000
                     }
                     return true;
                 case RB2000DeviceDriverEnum.StepType.ST020_ForceProtocolType2DigitsMediaTypeUsed:
-                    return IsValueComposedOfDigits(m_value, 2);
+                    return IsValueComposedOfDigits(value, 2);
                 case RB2000DeviceDriverEnum.StepType.ST021_CustomAPNTypes:
-                    if (m_value.Length > 40) return false;
+                    if (value.Length > 40) return false;
                     bool ret = true;
-                    foreach (char c in m_value)
+                    foreach (char c in value)
                     {
                         ret &= (c >= 32 && c <= 126); // 32-126 are the ascii values of fully allowed chars
                     }
@@ -809,7 +808,7 @@ namespace ProtocolUtilities.RB2000
                     int dip = -1;
                     try
                     {
-                        dip = int.Parse(m_value);
+                        dip = int.Parse(value);
                     }
                     catch { }
                     return dip >= 0 && dip <= 255;
@@ -818,7 +817,7 @@ namespace ProtocolUtilities.RB2000
                     int special = -1;
                     try
                     {
-                        special = int.Parse(m_value);
+                        special = int.Parse(value);
                     }
                     catch { }
                     return special >= 0 && special <= 255;
@@ -827,7 +826,7 @@ namespace ProtocolUtilities.RB2000
                     int pingTime = -1;
                     try
                     {
-                        pingTime = int.Parse(m_value);
+                        pingTime = int.Parse(value);
                     }
                     catch { }
                     return pingTime <= 1440 && pingTime >= 0;
@@ -836,7 +835,7 @@ namespace ProtocolUtilities.RB2000
                     int port = -1;
                     try
                     {
-                        port = int.Parse(m_value);
+                        port = int.Parse(value);
                     }
                     catch { }
                     return  port <= 65535 && port >= 1;
@@ -845,7 +844,7 @@ namespace ProtocolUtilities.RB2000
                     int registerTime = -1;
                     try
                     {
-                        registerTime = int.Parse(m_value);
+                        registerTime = int.Parse(value);
                     }
                     catch { }
                     return registerTime <= 7200 && registerTime >= 10;
@@ -874,9 +873,9 @@ namespace ProtocolUtilities.RB2000
             return IsValueComposedOfDigits(m_value, maxNumberOfDigits);
         }
 
-        public static bool IsValueComposedOfDigits(string m_value, int maxNumberOfDigits)
+        public static bool IsValueComposedOfDigits(string value, int maxNumberOfDigits)
         {
-            return RB2000DataHelpers.IsValueComposedOfDigits(m_value, maxNumberOfDigits);
+            return RB2000DataHelpers.IsValueComposedOfDigits(value, maxNumberOfDigits);
         }
     }
 

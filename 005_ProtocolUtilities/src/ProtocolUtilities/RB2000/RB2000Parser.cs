@@ -12,8 +12,8 @@ namespace ProtocolUtilities.RB2000
   public class RB2000Parser:ProtocolUtilities.common.ProtocolTool
     {
 
-    #region Difinitions
-     private RB2000XmlConfig XmlConfig;
+    #region Definitions
+     private RB2000XmlConfig m_xmlConfig;
      
       private bool m_xmlBased;
      private bool m_forceTypeAsItIs;
@@ -24,8 +24,8 @@ namespace ProtocolUtilities.RB2000
          ST_READ_VALUE=2
        };
      private PARSESTATE m_eParseState;
-     private string m_bStep;
-     private int m_bSubStep;
+     private string m_step;
+     private int m_subStep;
      private string m_sParseTemp;
      private bool m_extendedStep; 
      #endregion
@@ -40,7 +40,7 @@ namespace ProtocolUtilities.RB2000
         private RB2000Parser()
       {
         IgnoreCompatibilityMode = false;
-        XmlConfig = new RB2000XmlDefaultConfig();
+        m_xmlConfig = new RB2000XmlDefaultConfig();
       }
 
       public RB2000Parser(bool xmlBased): this()
@@ -56,7 +56,7 @@ namespace ProtocolUtilities.RB2000
 
       public void SetXmlConfig(RB2000XmlConfig config)
       {
-        this.XmlConfig = config;
+        this.m_xmlConfig = config;
       }
     public void ForceTypeAsItIs(bool val)
     {
@@ -64,15 +64,15 @@ namespace ProtocolUtilities.RB2000
     }
     public void DefineType(int step, int subStep, int type)
     {
-        common.StepSubStepPair step_substep = new common.StepSubStepPair(step, subStep);
+        common.StepSubStepPair stepSubStep = new common.StepSubStepPair(step, subStep);
 
-        if (this._types.ContainsKey(step_substep))
+        if (this._types.ContainsKey(stepSubStep))
         {
-            _types[step_substep] = (RB2000DeviceDriverEnum.StepType)type;
+            _types[stepSubStep] = (RB2000DeviceDriverEnum.StepType)type;
         }
         else
         {
-            this._types.Add(step_substep, (RB2000DeviceDriverEnum.StepType)type);
+            this._types.Add(stepSubStep, (RB2000DeviceDriverEnum.StepType)type);
         }
     }
     public void Clear()
@@ -138,22 +138,22 @@ namespace ProtocolUtilities.RB2000
           doc.XmlResolver = null;
           doc.InnerXml = "<root>"+xmlData+"</root>";
 
-          XmlConfig = RB2000XmlConfigHelper.DetectConfig(doc);
+          m_xmlConfig = RB2000XmlConfigHelper.DetectConfig(doc);
 
-          System.Xml.XmlNodeList nodes = doc.SelectNodes(XmlConfig.GenerateValuePath());
+          System.Xml.XmlNodeList nodes = doc.SelectNodes(m_xmlConfig.GenerateValuePath());
           foreach (System.Xml.XmlNode n in nodes)
           {
               try
               {
-                 string address = n.Attributes[XmlConfig.ValueNode.AddrAttribute].Value;
+                 string address = n.Attributes[m_xmlConfig.ValueNode.AddrAttribute].Value;
                   int step = ParseStepNumber(address);
                   int subStep = ParseSubStepNumber(address);
                   string value = n.InnerText;
-                  common.StepSubStepPair step_substep = new common.StepSubStepPair(step, subStep);
+                  common.StepSubStepPair stepSubStep = new common.StepSubStepPair(step, subStep);
                   RB2000DeviceDriverEnum.StepType type = RB2000DeviceDriverEnum.StepType.ST003_AudioMessage;
                   if (!m_forceTypeAsItIs)
                   {
-                      type = this._types[step_substep];
+                      type = this._types[stepSubStep];
                   }
                   this.AddValue(step, subStep, type, value);
               }
@@ -167,9 +167,9 @@ namespace ProtocolUtilities.RB2000
 
       protected int ParseStepNumber(string address)
       {
-          if (address.StartsWith(XmlConfig.ValueNode.AddrValuePrefix))
+          if (address.StartsWith(m_xmlConfig.ValueNode.AddrValuePrefix))
           {
-              address = address.Remove(0, XmlConfig.ValueNode.AddrValuePrefix.Length);
+              address = address.Remove(0, m_xmlConfig.ValueNode.AddrValuePrefix.Length);
           }
           if (address.Contains("EE"))
               return 238;
@@ -282,9 +282,9 @@ namespace ProtocolUtilities.RB2000
                       realValue = "7";
                       if (value.Length > 2)
                       {
-                          StepSubStepPair pair_a = new StepSubStepPair(step, 1);
-                          RB2000DeviceDriverEnum.StepType type_a = this._types[pair_a];
-                          this.AddValue(step, 1, type_a, value.Substring(2, value.Length - 2));
+                          StepSubStepPair pairOfSubStep1 = new StepSubStepPair(step, 1);
+                          RB2000DeviceDriverEnum.StepType typeOfSubStep1 = this._types[pairOfSubStep1];
+                          this.AddValue(step, 1, typeOfSubStep1, value.Substring(2, value.Length - 2));
                       }
                   }
                   else
@@ -346,27 +346,27 @@ namespace ProtocolUtilities.RB2000
                   break;
           }
 
-          StepSubStepPair step_substep = new StepSubStepPair(step, substep);
-          if (this._values.ContainsKey(step_substep))
+          StepSubStepPair stepSubStep = new StepSubStepPair(step, substep);
+          if (this._values.ContainsKey(stepSubStep))
           {
-              _values[step_substep] = realValue;
+              _values[stepSubStep] = realValue;
           }
           else
           {
-              this._values.Add(step_substep, realValue);
+              this._values.Add(stepSubStep, realValue);
           }
       }
 
        public void Add(int step, int subStep, string value)
       {
-          StepSubStepPair ss_pair = new StepSubStepPair(step, subStep);
-          if (this._values.ContainsKey(ss_pair))
+          StepSubStepPair pair = new StepSubStepPair(step, subStep);
+          if (this._values.ContainsKey(pair))
           {
-              this._values[ss_pair] = value;
+              this._values[pair] = value;
           }
           else
           {
-              this._values.Add(ss_pair, value);
+              this._values.Add(pair, value);
           }
 
       }
@@ -385,11 +385,11 @@ namespace ProtocolUtilities.RB2000
                   throw new IncorrectRB2000FormatException();
               }
               List<byte> byteArray = StringToByteArray(RB2000Message);
-              List<byte> compressedByteArray = new List<byte>();
+              List<byte> nibbles = new List<byte>();
               foreach (byte b in byteArray)
               {
-                  compressedByteArray.Add((byte)(b & 0xf));
-                  compressedByteArray.Add((byte)(b >> 4));
+                  nibbles.Add((byte)(b & 0xf));
+                  nibbles.Add((byte)(b >> 4));
               }
               if (byteArray.Count >= 7)
               {
@@ -407,7 +407,7 @@ namespace ProtocolUtilities.RB2000
                   byte recordType = byteArray[7];
 
                   //Start off by identifying the type
-                  ParseRecord(hasStep40,  RPFormat, compressedByteArray, byteArray, recordType);
+                  ParseRecord(hasStep40,  RPFormat, nibbles, byteArray, recordType);
 
               
               }
@@ -425,27 +425,27 @@ namespace ProtocolUtilities.RB2000
           return byteArray;
       }
 
-      private void ParseRecord(bool hasStep40, bool RPFormat, List<byte> byteArray, List<byte> compressedByteArray,byte recordType)
+      private void ParseRecord(bool hasStep40, bool RPFormat, List<byte> nibbles, List<byte> byteArray,byte recordType)
       {
           switch (recordType)
           {
               case 0x51:
-                  ParseDeviceData(byteArray);
+                  ParseDeviceData(nibbles);
                   break;
               case 0x52:
-                  ParseDeviceDataEx(byteArray);
+                  ParseDeviceDataEx(nibbles);
                   break;
               case 0x85:
-                  byte cmi = compressedByteArray[8];
+                  byte cmi = byteArray[8];
                   DecodedCompatibilityModeIdentifier = cmi;
                   if (IgnoreCompatibilityMode || CheckCMICompatibility(cmi, m_compatibilityModeIdentifier)==true)
-                      ParseDeviceParameters(hasStep40, RPFormat, byteArray);
+                      ParseDeviceParameters(hasStep40, RPFormat, nibbles);
                   else 
                       throw new IncorrectRB2000FormatException();
                   break;
               case 0x70:
               case 0x71:
-                  ParseDeviceParameters(hasStep40, RPFormat, byteArray);
+                  ParseDeviceParameters(hasStep40, RPFormat, nibbles);
                   break;
               case 0x80:
               case 0x81:
@@ -455,7 +455,7 @@ namespace ProtocolUtilities.RB2000
                   }
                   else
                   {
-                      ParseDeviceParameters(hasStep40, RPFormat, byteArray);
+                      ParseDeviceParameters(hasStep40, RPFormat, nibbles);
                   }
                   break;
 
@@ -464,7 +464,7 @@ namespace ProtocolUtilities.RB2000
           }
       }
 
-      private bool CheckCMICompatibility(byte cmi, byte m_compatibilityModeIdentifier)
+      private bool CheckCMICompatibility(byte cmi, byte compatibilityModeIdentifier)
       {
           if (cmi == 0)
           {
@@ -474,72 +474,72 @@ namespace ProtocolUtilities.RB2000
           {
               return false;
           }
-          if (m_compatibilityModeIdentifier == 11)
+          if (compatibilityModeIdentifier == 11)
           {
                 if (cmi == 9 || cmi == 10)
             {
               return false;
             }     
           }
-        if (cmi <=  m_compatibilityModeIdentifier)
+        if (cmi <=  compatibilityModeIdentifier)
             {
                 return true;
             }
           return false;
       }
 
-      private void ParseDeviceData(List<byte> byteArray)
+      private void ParseDeviceData(List<byte> nibbles)
       {
           int i = 16;
           string version;  
           string mcendVersion;
-          string dataa = "";
+          string data = "";
 
-          version = byteArray[i + 1].ToString("X") + byteArray[i + 0].ToString("X") + "." + byteArray[i + 3].ToString("X") + byteArray[i + 2].ToString("X");
-          mcendVersion = byteArray[i + 5].ToString("X") + byteArray[i + 4].ToString("X") + "." + byteArray[i + 7].ToString("X") + byteArray[i + 6].ToString("X");
+          version = nibbles[i + 1].ToString("X") + nibbles[i + 0].ToString("X") + "." + nibbles[i + 3].ToString("X") + nibbles[i + 2].ToString("X");
+          mcendVersion = nibbles[i + 5].ToString("X") + nibbles[i + 4].ToString("X") + "." + nibbles[i + 7].ToString("X") + nibbles[i + 6].ToString("X");
           for (int j = 10; j < 20; j++)
-              dataa += byteArray[i + j].ToString("X");
+              data += nibbles[i + j].ToString("X");
           this._values.Add(new StepSubStepPair(0xee, 1), version);
           this._values.Add(new StepSubStepPair(0xee, 2), mcendVersion);
-          this._values.Add(new StepSubStepPair(0xee, 4), dataa);
+          this._values.Add(new StepSubStepPair(0xee, 4), data);
       }
-      private void ParseDeviceDataEx(List<byte> byteArray)
+      private void ParseDeviceDataEx(List<byte> nibbles)
       {
           int i = 16;
           string version;
           string mcendVersion;
           string arm9Version;
           string arm7Version;
-          string dataa = "";
-          version = byteArray[i + 1].ToString("X") + byteArray[i + 0].ToString("X") + "." + byteArray[i + 3].ToString("X") + byteArray[i + 2].ToString("X");
-          mcendVersion = byteArray[i + 5].ToString("X") + byteArray[i + 4].ToString("X") + "." + byteArray[i + 7].ToString("X") + byteArray[i + 6].ToString("X");
-          arm9Version = byteArray[i + 9].ToString("X") + byteArray[i + 8].ToString("X") + "." + byteArray[i + 11].ToString("X") + byteArray[i + 10].ToString("X");
-          arm7Version = byteArray[i + 13].ToString("X") + byteArray[i + 12].ToString("X") + "." + byteArray[i + 15].ToString("X") + byteArray[i + 14].ToString("X");
+          string data = "";
+          version = nibbles[i + 1].ToString("X") + nibbles[i + 0].ToString("X") + "." + nibbles[i + 3].ToString("X") + nibbles[i + 2].ToString("X");
+          mcendVersion = nibbles[i + 5].ToString("X") + nibbles[i + 4].ToString("X") + "." + nibbles[i + 7].ToString("X") + nibbles[i + 6].ToString("X");
+          arm9Version = nibbles[i + 9].ToString("X") + nibbles[i + 8].ToString("X") + "." + nibbles[i + 11].ToString("X") + nibbles[i + 10].ToString("X");
+          arm7Version = nibbles[i + 13].ToString("X") + nibbles[i + 12].ToString("X") + "." + nibbles[i + 15].ToString("X") + nibbles[i + 14].ToString("X");
           for (int j = 18; j < 36; j++)
           {
-              dataa += byteArray[i + j].ToString("X");
+              data += nibbles[i + j].ToString("X");
           }
           this._values.Add(new StepSubStepPair(0xee, 1), version);
           this._values.Add(new StepSubStepPair(0xee, 2), mcendVersion);
-          this._values.Add(new StepSubStepPair(0xee, 4), dataa);
+          this._values.Add(new StepSubStepPair(0xee, 4), data);
           this._values.Add(new StepSubStepPair(0xee, 5), arm9Version);
           this._values.Add(new StepSubStepPair(0xee, 6), arm7Version);
       }
     
-      private void ParseDeviceParameters(bool hasStep40, bool RPFormat, List<byte> byteArray)
+      private void ParseDeviceParameters(bool hasStep40, bool RPFormat, List<byte> nibbles)
       {
           int i = 16;
           if (RPFormat)
               i += 2;
-          int l = byteArray.Count - 4;
-          for (int dataIndex = i; dataIndex < l; dataIndex++)
+          int dataEnd = nibbles.Count - 4;
+          for (int dataIndex = i; dataIndex < dataEnd; dataIndex++)
           {
-              byte bNibble = byteArray[dataIndex];
+              byte bNibble = nibbles[dataIndex];
               int previous = -1;
               if (dataIndex > 0)
-                  previous = byteArray[dataIndex - 1];
+                  previous = nibbles[dataIndex - 1];
 
-              if ((bNibble != (byte)0xf) || (dataIndex != (byteArray.Count - 5)))
+              if ((bNibble != (byte)0xf) || (dataIndex != (nibbles.Count - 5)))
               {
                   ParseByte(bNibble, previous, hasStep40);
               }
@@ -554,8 +554,8 @@ namespace ProtocolUtilities.RB2000
               case PARSESTATE.ST_IDLE:
                   m_sParseTemp = "";
                   this.m_eParseState = PARSESTATE.ST_READ_STEP;
-                  m_bStep = "0";
-                  m_bSubStep = 0;
+                  m_step = "0";
+                  m_subStep = 0;
                   this.ParseByte(bNibble, previous, hasStep40);
                   break;
               case PARSESTATE.ST_READ_STEP:
@@ -570,8 +570,8 @@ namespace ProtocolUtilities.RB2000
 
                   if (!hasStep40 && bNibble == 4 && m_sParseTemp == string.Empty)
                   {
-                      this.m_bStep = "4";
-                      this.m_bSubStep = 0;
+                      this.m_step = "4";
+                      this.m_subStep = 0;
                       this.m_sParseTemp = "";
                       this.m_eParseState = PARSESTATE.ST_READ_VALUE;
                   }
@@ -583,9 +583,9 @@ namespace ProtocolUtilities.RB2000
                   
                   if(!this.m_extendedStep && this.m_sParseTemp.Length == 2 ||this.m_extendedStep&& this.m_sParseTemp.Length==4)
                   {
-                      this.m_bStep = m_sParseTemp;
+                      this.m_step = m_sParseTemp;
 
-                      this.m_bSubStep = 0;
+                      this.m_subStep = 0;
                       this.m_sParseTemp = "";
                       this.m_eParseState = PARSESTATE.ST_READ_VALUE;
                   }
@@ -595,19 +595,19 @@ namespace ProtocolUtilities.RB2000
               case PARSESTATE.ST_READ_VALUE:
                   if (bNibble == 0xC)
                   {
-                      int step= int.Parse(this.m_bStep.Replace("A", ""));
-                      common.StepSubStepPair step_substep = new common.StepSubStepPair(step, this.m_bSubStep);
+                      int step= int.Parse(this.m_step.Replace("A", ""));
+                      common.StepSubStepPair stepSubStep = new common.StepSubStepPair(step, this.m_subStep);
                       try
                       {
                           if (m_forceTypeAsItIs)
                           {
-                              this.AddValue(step, this.m_bSubStep, RB2000DeviceDriverEnum.StepType.ST003_AudioMessage, this.m_sParseTemp);
+                              this.AddValue(step, this.m_subStep, RB2000DeviceDriverEnum.StepType.ST003_AudioMessage, this.m_sParseTemp);
                           }
                           else
                           {
-                              if (this._types.ContainsKey(step_substep))
+                              if (this._types.ContainsKey(stepSubStep))
                               {
-                                  this.AddValue(step, this.m_bSubStep, this._types[step_substep], this.m_sParseTemp);
+                                  this.AddValue(step, this.m_subStep, this._types[stepSubStep], this.m_sParseTemp);
                               }
                           }
                       }
@@ -617,7 +617,7 @@ namespace ProtocolUtilities.RB2000
                           System.Diagnostics.Trace.WriteLine(ex.ToString());
                           #endif
                       }
-                      this.m_bSubStep++;          
+                      this.m_subStep++;          
                       this.m_sParseTemp = "";
                   }
                   else if (bNibble == 0xe)
@@ -628,8 +628,8 @@ namespace ProtocolUtilities.RB2000
                       }
                       else
                       {
-                          this.m_bStep = "0";
-                          this.m_bSubStep = 0;
+                          this.m_step = "0";
+                          this.m_subStep = 0;
                           this.m_sParseTemp = "";
                           this.m_eParseState = PARSESTATE.ST_READ_STEP;
                       }
@@ -720,11 +720,11 @@ namespace ProtocolUtilities.RB2000
                             int subStep = 0;
                             foreach (string subStepValue in stepsubsteps)
                             {
-                                common.StepSubStepPair step_substep = new common.StepSubStepPair(currentStepInt, subStep);
+                                common.StepSubStepPair stepSubStep = new common.StepSubStepPair(currentStepInt, subStep);
                                 RB2000DeviceDriverEnum.StepType type = RB2000DeviceDriverEnum.StepType.ST003_AudioMessage;
                                 if (!m_forceTypeAsItIs)
                                 {
-                                    type = this._types[step_substep];
+                                    type = this._types[stepSubStep];
                                 }
                                 this.AddValue(currentStepInt, subStep, type, subStepValue);
                                 subStep++;

@@ -221,7 +221,7 @@ namespace ProtocolUtilities.Twig
         /// <summary>
         /// Extract GPS data (lat, long, speed, time).
         /// </summary>
-        /// <param name="SMSProtocolFields"></param>
+        /// <param name="smsProtocolFields"></param>
         private void ExtractGPSDataFromSMS(String[] smsProtocolFields)
         {
             try

@@ -2,24 +2,25 @@ using System;
 using System.Collections.Generic;
 using System.Xml;
 using ProtocolUtilities.common;
+using ProtocolUtilities.RB2000;
 
 namespace ProtocolUtilities.BS8521
 {
-	public class BS8521Parser : ProtocolUtilities.common.ProtocolTool
+	public class BS8521Parser : ProtocolTool
 	{
-		private Dictionary<ProtocolUtilities.common.StepSubStepPair, ProtocolUtilities.RB2000.RB2000DeviceDriverEnum.StepType> _types = new Dictionary<ProtocolUtilities.common.StepSubStepPair, ProtocolUtilities.RB2000.RB2000DeviceDriverEnum.StepType>();
+		private Dictionary<StepSubStepPair, RB2000DeviceDriverEnum.StepType> _types = new Dictionary<StepSubStepPair, RB2000DeviceDriverEnum.StepType>();
 
-		private SortedList<ProtocolUtilities.common.StepSubStepPair, string> _values = new SortedList<ProtocolUtilities.common.StepSubStepPair, string>(new ProtocolUtilities.common.StepSubStepPairComparer<ProtocolUtilities.common.StepSubStepPair>());
+		private SortedList<StepSubStepPair, string> _values = new SortedList<StepSubStepPair, string>(new StepSubStepPairComparer<StepSubStepPair>());
 
 		public void DefineType(int step, int subStep, int type)
 		{
-			ProtocolUtilities.common.StepSubStepPair f = new ProtocolUtilities.common.StepSubStepPair(step, subStep);
-			if (_types.ContainsKey(f))
+			StepSubStepPair pair = new StepSubStepPair(step, subStep);
+			if (_types.ContainsKey(pair))
 			{
-				_types[f] = (ProtocolUtilities.RB2000.RB2000DeviceDriverEnum.StepType)type;
+				_types[pair] = (RB2000DeviceDriverEnum.StepType)type;
 				return;
 			}
-			_types.Add(f, (ProtocolUtilities.RB2000.RB2000DeviceDriverEnum.StepType)type);
+			_types.Add(pair, (RB2000DeviceDriverEnum.StepType)type);
 		}
 
 		public void Clear()
@@ -28,28 +29,28 @@ namespace ProtocolUtilities.BS8521
 			_types.Clear();
 		}
 
-		private void AddValue(int step, int substep, ProtocolUtilities.RB2000.RB2000DeviceDriverEnum.StepType type, string value)
+		private void AddValue(int step, int substep, RB2000DeviceDriverEnum.StepType type, string value)
 		{
-			string f = "";
+			string realValue = "";
 			switch (type)
 			{
-			case ProtocolUtilities.RB2000.RB2000DeviceDriverEnum.StepType.ST003_AudioMessage:
-				f = short.Parse(value).ToString();
+			case RB2000DeviceDriverEnum.StepType.ST003_AudioMessage:
+				realValue = short.Parse(value).ToString();
 				break;
-			case ProtocolUtilities.RB2000.RB2000DeviceDriverEnum.StepType.ST006_FufiCode:
-				f = short.Parse(value).ToString();
+			case RB2000DeviceDriverEnum.StepType.ST006_FufiCode:
+				realValue = short.Parse(value).ToString();
 				break;
 			default:
-				f = value;
+				realValue = value;
 				break;
 			}
-			ProtocolUtilities.common.StepSubStepPair g = new ProtocolUtilities.common.StepSubStepPair(step, substep);
-			if (_values.ContainsKey(g))
+			StepSubStepPair pair = new StepSubStepPair(step, substep);
+			if (_values.ContainsKey(pair))
 			{
-				_values[g] = f;
+				_values[pair] = realValue;
 				return;
 			}
-			_values.Add(g, f);
+			_values.Add(pair, realValue);
 		}
 
 		public void ParseXML(string xmlData)
@@ -61,17 +62,17 @@ namespace ProtocolUtilities.BS8521
 			{
 				try
 				{
-					int num = ParseStepNumber(item.Attributes["addr"].Value);
+					int step = ParseStepNumber(item.Attributes["addr"].Value);
 					string innerText = item.InnerText;
-					ProtocolUtilities.common.StepSubStepPair f = new ProtocolUtilities.common.StepSubStepPair(num, 0);
-					ProtocolUtilities.RB2000.RB2000DeviceDriverEnum.StepType type = _types[f];
+					StepSubStepPair pair = new StepSubStepPair(step, 0);
+					RB2000DeviceDriverEnum.StepType type = _types[pair];
 					if (innerText == "#")
 					{
-						_values.Remove(f);
+						_values.Remove(pair);
 					}
 					else
 					{
-						AddValue(num, 0, type, innerText);
+						AddValue(step, 0, type, innerText);
 					}
 				}
 				catch (Exception)
@@ -82,14 +83,14 @@ namespace ProtocolUtilities.BS8521
 
 		public void Add(int step, int subStep, string value)
 		{
-			ProtocolUtilities.common.StepSubStepPair f = new ProtocolUtilities.common.StepSubStepPair(step, subStep);
-			if (_values.ContainsKey(f))
+			StepSubStepPair pair = new StepSubStepPair(step, subStep);
+			if (_values.ContainsKey(pair))
 			{
-				_values[f] = value;
+				_values[pair] = value;
 			}
 			else
 			{
-				_values.Add(f, value);
+				_values.Add(pair, value);
 			}
 		}
 
@@ -98,7 +99,7 @@ namespace ProtocolUtilities.BS8521
 			return int.Parse(address[address.Length - 2] + address[address.Length - 1].ToString());
 		}
 
-		public SortedList<ProtocolUtilities.common.StepSubStepPair, string> GetValues()
+		public SortedList<StepSubStepPair, string> GetValues()
 		{
 			return _values;
 		}
