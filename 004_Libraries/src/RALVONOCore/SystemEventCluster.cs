@@ -1,5 +1,3 @@
-using RALVONOCore;
-
 namespace RALVONOCore
 {
     public enum E_SYSTEM_EVENT_CLUSTER
