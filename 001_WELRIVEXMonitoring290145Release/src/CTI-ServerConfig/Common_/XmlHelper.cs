@@ -29,11 +29,11 @@ namespace Common
 
 				bool changed = false;
 
-                string xpath_full = m_documentElementName + "/" + xpath;
-                XmlNode xNode = doc.SelectSingleNode(xpath_full);
+                string fullXpath = m_documentElementName + "/" + xpath;
+                XmlNode xNode = doc.SelectSingleNode(fullXpath);
                 if (xNode == null)
                 {
-                    xNode = MakeXPath(doc, xpath_full);
+                    xNode = MakeXPath(doc, fullXpath);
                     xNode.InnerText = value.ToString();
                     changed = true;
                 }

@@ -19,9 +19,9 @@ namespace Common
         {
             ConfigurationBase.Instance.SetPath(fileName);
         }
-        public XmlValue<T> AddXmlValue<T>(Configuration c, string Tag, T defValue)
+        public XmlValue<T> AddXmlValue<T>(Configuration c, string tag, T defValue)
         {
-            XmlValue<T> xmlvalue = new XmlValue<T>(c, Tag, defValue);
+            XmlValue<T> xmlvalue = new XmlValue<T>(c, tag, defValue);
             m_listOfXmlValue.Add(xmlvalue);
             return xmlvalue;
         }
@@ -251,34 +251,34 @@ namespace Common
     }
     internal class XmlValue<T> : XmlBaseValue
     {
-        Configuration cnfg;
+        Configuration m_configuration;
         string m_tag;
-        public XmlValue(Configuration c, string Tag, T defValue)
+        public XmlValue(Configuration c, string tag, T defValue)
         {
-            cnfg = c;
-            m_tag = Tag;
+            m_configuration = c;
+            m_tag = tag;
             
             Type t = typeof(T);
             // match base types
             if (t == typeof(int))
             {
-                int tt = (int)Convert.ChangeType(defValue, typeof(int));
-                cnfg.Init(m_tag, tt);
+                int typedValue = (int)Convert.ChangeType(defValue, typeof(int));
+                m_configuration.Init(m_tag, typedValue);
             }
             else if (t == typeof(bool))
             {
-                bool tt = (bool)Convert.ChangeType(defValue, typeof(bool));
-                cnfg.Init(m_tag, tt);
+                bool typedValue = (bool)Convert.ChangeType(defValue, typeof(bool));
+                m_configuration.Init(m_tag, typedValue);
             }
             else if (t == typeof(string))
             {
-                string tt = (string)Convert.ChangeType(defValue, typeof(string));
-                cnfg.Init(m_tag, tt);
+                string typedValue = (string)Convert.ChangeType(defValue, typeof(string));
+                m_configuration.Init(m_tag, typedValue);
             }
             else if (t == typeof(double))
             {
-                double tt = (double)Convert.ChangeType(defValue, typeof(double));
-                cnfg.Init(m_tag, tt);
+                double typedValue = (double)Convert.ChangeType(defValue, typeof(double));
+                m_configuration.Init(m_tag, typedValue);
                 
             }
             else
@@ -297,27 +297,27 @@ namespace Common
                 // match base types
                 if (t == typeof(int))
                 {
-                    int tt;
-                    cnfg.Get(m_tag, out tt);
-                    return (T)Convert.ChangeType(tt, typeof(T));
+                    int typedValue;
+                    m_configuration.Get(m_tag, out typedValue);
+                    return (T)Convert.ChangeType(typedValue, typeof(T));
                 }
                 else if (t == typeof(bool))
                 {
-                    bool tt;
-                    cnfg.Get(m_tag, out tt);
-                    return (T)Convert.ChangeType(tt, typeof(T));
+                    bool typedValue;
+                    m_configuration.Get(m_tag, out typedValue);
+                    return (T)Convert.ChangeType(typedValue, typeof(T));
                 }
                 else if (t == typeof(string))
                 {
-                    string tt;
-                    cnfg.Get(m_tag, out tt);
-                    return (T)Convert.ChangeType(tt, typeof(T));
+                    string typedValue;
+                    m_configuration.Get(m_tag, out typedValue);
+                    return (T)Convert.ChangeType(typedValue, typeof(T));
                 }
                 else if (t == typeof(double))
                 {
-                    double tt;
-                    cnfg.Get(m_tag, out tt);
-                    return (T)Convert.ChangeType(tt, typeof(T));
+                    double typedValue;
+                    m_configuration.Get(m_tag, out typedValue);
+                    return (T)Convert.ChangeType(typedValue, typeof(T));
                 }
                 else
                 {
@@ -332,23 +332,23 @@ namespace Common
                 // match base types
                 if (t == typeof(int))
                 {
-                    int tt = (int)Convert.ChangeType(value, typeof(int));
-                    cnfg.Set(m_tag, tt);
+                    int typedValue = (int)Convert.ChangeType(value, typeof(int));
+                    m_configuration.Set(m_tag, typedValue);
                 }
                 else if (t == typeof(bool))
                 {
-                    bool tt = (bool)Convert.ChangeType(value, typeof(bool));
-                    cnfg.Set(m_tag, tt);
+                    bool typedValue = (bool)Convert.ChangeType(value, typeof(bool));
+                    m_configuration.Set(m_tag, typedValue);
                 }
                 else if (t == typeof(string))
                 {
-                    string tt = (string)Convert.ChangeType(value, typeof(string));
-                    cnfg.Set(m_tag, tt);
+                    string typedValue = (string)Convert.ChangeType(value, typeof(string));
+                    m_configuration.Set(m_tag, typedValue);
                 }
                 else if (t == typeof(double))
                 {
-                    double tt = (double)Convert.ChangeType(value, typeof(double));
-                    cnfg.Set(m_tag, tt);
+                    double typedValue = (double)Convert.ChangeType(value, typeof(double));
+                    m_configuration.Set(m_tag, typedValue);
                 }
                 else
                 {

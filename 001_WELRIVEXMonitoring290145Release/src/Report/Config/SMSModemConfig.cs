@@ -9,7 +9,7 @@ namespace CTIServerConfig
     {
         private System.ComponentModel.IContainer components = null;
         private System.Windows.Forms.CheckBox cbxSMSSupport;
-        private System.Windows.Forms.Label lblSignalLalbe;
+        private System.Windows.Forms.Label lblSignalLabel;
         private System.Windows.Forms.Label lblSignalStrength;
         private System.Windows.Forms.GroupBox gbxSettings;
         private System.Windows.Forms.TextBox tbxPort;
@@ -66,7 +66,7 @@ namespace CTIServerConfig
             tbxIPAddress.Text = CTIConfiguration.Instance.SMSModemIPAddress;
             tbxPort.Text = CTIConfiguration.Instance.SMSModemIPPort.ToString();
 
-            UpdateConfigActiviation();
+            UpdateConfigActivation();
         }
 
         public void ApplyConfig()
@@ -102,7 +102,7 @@ namespace CTIServerConfig
 
         private void cbxSMSSupport_CheckedChanged(object sender, EventArgs e)
         {
-            UpdateConfigActiviation();
+            UpdateConfigActivation();
         }
 
         private void timer_Tick(object sender, EventArgs e)
@@ -147,10 +147,10 @@ namespace CTIServerConfig
 
         private void rbtIP_CheckedChanged(object sender, EventArgs e)
         {
-            UpdateConfigActiviation();
+            UpdateConfigActivation();
         }
 
-        private void UpdateConfigActiviation()
+        private void UpdateConfigActivation()
         {
             gbxSettings.Enabled = cbxSMSSupport.Checked;
             gbxStatus.Enabled = cbxSMSSupport.Checked;
@@ -174,7 +174,7 @@ namespace CTIServerConfig
         {
             this.components = new System.ComponentModel.Container();
             this.cbxSMSSupport = new System.Windows.Forms.CheckBox();
-            this.lblSignalLalbe = new System.Windows.Forms.Label();
+            this.lblSignalLabel = new System.Windows.Forms.Label();
             this.lblSignalStrength = new System.Windows.Forms.Label();
             this.gbxSettings = new System.Windows.Forms.GroupBox();
             this.label6 = new System.Windows.Forms.Label();
@@ -208,15 +208,15 @@ namespace CTIServerConfig
             this.cbxSMSSupport.UseVisualStyleBackColor = true;
             this.cbxSMSSupport.CheckedChanged += new System.EventHandler(this.cbxSMSSupport_CheckedChanged);
             // 
-            // lblSignalLalbe
+            // lblSignalLabel
             // 
-            this.lblSignalLalbe.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
-            this.lblSignalLalbe.AutoSize = true;
-            this.lblSignalLalbe.Location = new System.Drawing.Point(595, 20);
-            this.lblSignalLalbe.Name = "lblSignalLalbe";
-            this.lblSignalLalbe.Size = new System.Drawing.Size(77, 13);
-            this.lblSignalLalbe.TabIndex = 1;
-            this.lblSignalLalbe.Text = "Signal strength";
+            this.lblSignalLabel.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
+            this.lblSignalLabel.AutoSize = true;
+            this.lblSignalLabel.Location = new System.Drawing.Point(595, 20);
+            this.lblSignalLabel.Name = "lblSignalLabel";
+            this.lblSignalLabel.Size = new System.Drawing.Size(77, 13);
+            this.lblSignalLabel.TabIndex = 1;
+            this.lblSignalLabel.Text = "Signal strength";
             // 
             // lblSignalStrength
             // 
@@ -345,7 +345,7 @@ namespace CTIServerConfig
             this.gbxStatus.Controls.Add(this.lblIsConnected);
             this.gbxStatus.Controls.Add(this.label1);
             this.gbxStatus.Controls.Add(this.rtbErrors);
-            this.gbxStatus.Controls.Add(this.lblSignalLalbe);
+            this.gbxStatus.Controls.Add(this.lblSignalLabel);
             this.gbxStatus.Controls.Add(this.lblSignalStrength);
             this.gbxStatus.Enabled = false;
             this.gbxStatus.Location = new System.Drawing.Point(4, 178);

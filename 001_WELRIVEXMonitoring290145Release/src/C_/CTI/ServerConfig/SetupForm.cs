@@ -56,12 +56,12 @@ namespace CTIServerConfig
         private CheckBox cbxMobSecLogEnable;
         private Label label6;
         private ComboBox comboBoxVoiceConnectionTimeout;
-        private TabPage tabPage1;
+        private TabPage tabSMSModem;
         private SMSModemConfig smsModemConfig;
         private NumericUpDown numSQLCommandTimeout;
         private Label label7;
         private GroupBox groupBox2;
-        private TextBox tbxLimitQLServerMemory_GB;
+        private TextBox tbxLimitSQLServerMemory_GB;
         private Label label8;
         private Label label9;
         private TextBox textBox5;
@@ -74,8 +74,8 @@ namespace CTIServerConfig
             smsModemConfig.SMSSetup = smsMgr;
             dbConfig.RestartNeeded = true;
             this.scheduler = scheduler;
-            ComputerInfo cv = new ComputerInfo();
-            m_totalPhysicalMemory_GB = (Single)cv.TotalPhysicalMemory / (1024f * 1024f * 1024f);
+            ComputerInfo computerInfo = new ComputerInfo();
+            m_totalPhysicalMemory_GB = (Single)computerInfo.TotalPhysicalMemory / (1024f * 1024f * 1024f);
         }
 
         private void SetupForm_Load(object sender, EventArgs e)
@@ -131,22 +131,22 @@ namespace CTIServerConfig
                 }
 
                 m_limitSQLServerMemory_GB = DBConfigHelper.GetLimitSQLServerMemory_GB();
-                tbxLimitQLServerMemory_GB.Text = m_limitSQLServerMemory_GB.ToString("0.0");
+                tbxLimitSQLServerMemory_GB.Text = m_limitSQLServerMemory_GB.ToString("0.0");
 
                 if (m_limitSQLServerMemory_GB >= m_totalPhysicalMemory_GB)
                 {
-                    tbxLimitQLServerMemory_GB.ForeColor = Color.Red;
+                    tbxLimitSQLServerMemory_GB.ForeColor = Color.Red;
                 }
                 else
                 {
                     Double difference = m_totalPhysicalMemory_GB - m_limitSQLServerMemory_GB;
                     if (difference < 1)
                     {
-                        tbxLimitQLServerMemory_GB.ForeColor = Color.Orange;
+                        tbxLimitSQLServerMemory_GB.ForeColor = Color.Orange;
                     }
                     else
                     {
-                        tbxLimitQLServerMemory_GB.ForeColor = Color.Black;
+                        tbxLimitSQLServerMemory_GB.ForeColor = Color.Black;
                     }
                 }
             }
@@ -219,17 +219,17 @@ namespace CTIServerConfig
             smsModemConfig.ApplyConfig();
             CTIConfiguration.Instance.SchedulerActivateAtStartup = checkBoxActivateAtStartup.Checked;
 
-            int iv;
-            Double dv;
+            int voiceConnectionTimeout;
+            Double limitSQLServerMemory_GB;
             CTIConfiguration.Instance.SchedulerLogLevel = comboBoxLogLevel.SelectedIndex;
             scheduler.SetLogLevel(CTIConfiguration.Instance.SchedulerLogLevel);
 
             CTIConfiguration.Instance.MobSecCallbackPhoneNumber = tbxCallCenterPhoneNumber.Text;
             CTIConfiguration.Instance.MobSecLoggingEnabled = cbxMobSecLogEnable.Checked;
 
-            if (comboBoxVoiceConnectionTimeout.SelectedItem != null && Int32.TryParse(comboBoxVoiceConnectionTimeout.SelectedItem.ToString(), out iv))
+            if (comboBoxVoiceConnectionTimeout.SelectedItem != null && Int32.TryParse(comboBoxVoiceConnectionTimeout.SelectedItem.ToString(), out voiceConnectionTimeout))
             {
-                CTIConfiguration.Instance.MobSecVoiceConnectionTimeout = iv;
+                CTIConfiguration.Instance.MobSecVoiceConnectionTimeout = voiceConnectionTimeout;
             }
             
             if (!dbConfig.DBConnectionOk)
@@ -254,10 +254,10 @@ namespace CTIServerConfig
                 else
                     DBConfigHelper.WriteMetaInfoValue(C_MAIN_ORGANIZATION, Guid.Empty.ToString());
 
-                if (Double.TryParse(tbxLimitQLServerMemory_GB.Text, out dv))
+                if (Double.TryParse(tbxLimitSQLServerMemory_GB.Text, out limitSQLServerMemory_GB))
                 {
-                    if(m_limitSQLServerMemory_GB != dv)
-                        DBConfigHelper.SetMaxSQLServerMemory_GB(dv);
+                    if(m_limitSQLServerMemory_GB != limitSQLServerMemory_GB)
+                        DBConfigHelper.SetMaxSQLServerMemory_GB(limitSQLServerMemory_GB);
                 }
             }
             catch (Exception ex)
@@ -350,7 +350,7 @@ namespace CTIServerConfig
             this.textBox5 = new TextBox();
             this.tbxAvailableMemory = new TextBox();
             this.label10 = new Label();
-            this.tbxLimitQLServerMemory_GB = new TextBox();
+            this.tbxLimitSQLServerMemory_GB = new TextBox();
             this.label8 = new Label();
             this.label9 = new Label();
             this.groupBoxOrganization = new GroupBox();
@@ -371,7 +371,7 @@ namespace CTIServerConfig
             this.label6 = new Label();
             this.tbxCallCenterPhoneNumber = new TextBox();
             this.label4 = new Label();
-            this.tabPage1 = new TabPage();
+            this.tabSMSModem = new TabPage();
             this.smsModemConfig = new SMSModemConfig();
             this.btnOk = new Button();
             this.btnCancel = new Button();
@@ -385,7 +385,7 @@ namespace CTIServerConfig
             ((ISupportInitialize)(this.numSQLCommandTimeout)).BeginInit();
             this.tabTelralixSettings.SuspendLayout();
             this.groupBox1.SuspendLayout();
-            this.tabPage1.SuspendLayout();
+            this.tabSMSModem.SuspendLayout();
             this.SuspendLayout();
             // 
             // checkBoxActivateAtStartup
@@ -476,7 +476,7 @@ namespace CTIServerConfig
             this.tabSetup.Controls.Add(this.tabGeneralSettings);
             this.tabSetup.Controls.Add(this.tabScheduler);
             this.tabSetup.Controls.Add(this.tabTelralixSettings);
-            this.tabSetup.Controls.Add(this.tabPage1);
+            this.tabSetup.Controls.Add(this.tabSMSModem);
             this.tabSetup.Location = new Point(10, 198);
             this.tabSetup.Name = "tabSetup";
             this.tabSetup.SelectedIndex = 0;
@@ -501,7 +501,7 @@ namespace CTIServerConfig
             this.groupBox2.Controls.Add(this.textBox5);
             this.groupBox2.Controls.Add(this.tbxAvailableMemory);
             this.groupBox2.Controls.Add(this.label10);
-            this.groupBox2.Controls.Add(this.tbxLimitQLServerMemory_GB);
+            this.groupBox2.Controls.Add(this.tbxLimitSQLServerMemory_GB);
             this.groupBox2.Controls.Add(this.label8);
             this.groupBox2.Controls.Add(this.label9);
             this.groupBox2.Location = new Point(6, 93);
@@ -539,12 +539,12 @@ namespace CTIServerConfig
             this.label10.TabIndex = 4;
             this.label10.Text = "Total Memory Available [GB]:";
             // 
-            // tbxLimitQLServerMemory_GB
+            // tbxLimitSQLServerMemory_GB
             // 
-            this.tbxLimitQLServerMemory_GB.Location = new Point(194, 54);
-            this.tbxLimitQLServerMemory_GB.Name = "tbxLimitQLServerMemory_GB";
-            this.tbxLimitQLServerMemory_GB.Size = new Size(107, 20);
-            this.tbxLimitQLServerMemory_GB.TabIndex = 3;
+            this.tbxLimitSQLServerMemory_GB.Location = new Point(194, 54);
+            this.tbxLimitSQLServerMemory_GB.Name = "tbxLimitSQLServerMemory_GB";
+            this.tbxLimitSQLServerMemory_GB.Size = new Size(107, 20);
+            this.tbxLimitSQLServerMemory_GB.TabIndex = 3;
             // 
             // label8
             // 
@@ -773,16 +773,16 @@ namespace CTIServerConfig
             this.label4.TabIndex = 0;
             this.label4.Text = "Phone number : ";
             // 
-            // tabPage1
+            // tabSMSModem
             // 
-            this.tabPage1.Controls.Add(this.smsModemConfig);
-            this.tabPage1.Location = new Point(4, 22);
-            this.tabPage1.Name = "tabPage1";
-            this.tabPage1.Padding = new Padding(3);
-            this.tabPage1.Size = new Size(684, 282);
-            this.tabPage1.TabIndex = 3;
-            this.tabPage1.Text = "SMS Modem";
-            this.tabPage1.UseVisualStyleBackColor = true;
+            this.tabSMSModem.Controls.Add(this.smsModemConfig);
+            this.tabSMSModem.Location = new Point(4, 22);
+            this.tabSMSModem.Name = "tabSMSModem";
+            this.tabSMSModem.Padding = new Padding(3);
+            this.tabSMSModem.Size = new Size(684, 282);
+            this.tabSMSModem.TabIndex = 3;
+            this.tabSMSModem.Text = "SMS Modem";
+            this.tabSMSModem.UseVisualStyleBackColor = true;
             // 
             // smsModemConfig
             // 
@@ -867,7 +867,7 @@ namespace CTIServerConfig
             this.tabTelralixSettings.PerformLayout();
             this.groupBox1.ResumeLayout(false);
             this.groupBox1.PerformLayout();
-            this.tabPage1.ResumeLayout(false);
+            this.tabSMSModem.ResumeLayout(false);
             this.ResumeLayout(false);
         }
 

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using Common;
-using CTIServerConfig;
 
 namespace CTIServerConfig
 {
@@ -12,7 +11,7 @@ namespace CTIServerConfig
     {
         static readonly CTIConfiguration m_instance = new  CTIConfiguration();
 
-        Configuration cnfg = new Configuration("CTI-Server", "Configuration", ".xml");
+        Configuration m_configuration = new Configuration("CTI-Server", "Configuration", ".xml");
         XmlValue<string> m_SQLServerInstance;
         XmlValue<string> m_DBName;
         XmlValue<string> m_DBUser;
@@ -41,32 +40,32 @@ namespace CTIServerConfig
         //--------------------------------//
         private CTIConfiguration()
         {
-            m_SQLServerInstance = cnfg.AddXmlValue(cnfg, "DB.SQLServerInstance", "");
-            m_DBName = cnfg.AddXmlValue(cnfg, "DB.Name", "ISA_RALVONO_V5_E");
-            m_DBUser = cnfg.AddXmlValue(cnfg, "DB.User", "ralvono1");
-            m_DBPwd = cnfg.AddXmlValue(cnfg, "DB.Pwd", "<db-password>");
-            m_DBDSN = cnfg.AddXmlValue(cnfg, "DB.DSN", "ISA-RALVONO-5xx");
-            m_DBStartupWaitingTime  = cnfg.AddXmlValue(cnfg, "DB.StartupWaitingTime", 0);
+            m_SQLServerInstance = m_configuration.AddXmlValue(m_configuration, "DB.SQLServerInstance", "");
+            m_DBName = m_configuration.AddXmlValue(m_configuration, "DB.Name", "ISA_RALVONO_V5_E");
+            m_DBUser = m_configuration.AddXmlValue(m_configuration, "DB.User", "ralvono1");
+            m_DBPwd = m_configuration.AddXmlValue(m_configuration, "DB.Pwd", "<db-password>");
+            m_DBDSN = m_configuration.AddXmlValue(m_configuration, "DB.DSN", "ISA-RALVONO-5xx");
+            m_DBStartupWaitingTime  = m_configuration.AddXmlValue(m_configuration, "DB.StartupWaitingTime", 0);
 
-            m_SchedulerActivateAtStartup = cnfg.AddXmlValue(cnfg, "Scheduler.ActivateAtStartup", true);
-            m_SchedulerLogLevel = cnfg.AddXmlValue(cnfg, "Scheduler.LogLevel", 0);
-            m_SchedulerDBCommandTimeout_ms = cnfg.AddXmlValue(cnfg, "Scheduler.DBCommandTimeout_ms", 1000);
-            m_DeleteHistoryEntiresPerSlice = cnfg.AddXmlValue(cnfg, "Scheduler.DeleteHistoryEntriesPerSlice", 500);
-            m_MigrateHistoryEnabled = cnfg.AddXmlValue(cnfg, "Scheduler.MigrateHistoryEnabled", false);
-            m_MigrateHistorySlice = cnfg.AddXmlValue(cnfg, "Scheduler.MigrateHistorySlice", 1000);
+            m_SchedulerActivateAtStartup = m_configuration.AddXmlValue(m_configuration, "Scheduler.ActivateAtStartup", true);
+            m_SchedulerLogLevel = m_configuration.AddXmlValue(m_configuration, "Scheduler.LogLevel", 0);
+            m_SchedulerDBCommandTimeout_ms = m_configuration.AddXmlValue(m_configuration, "Scheduler.DBCommandTimeout_ms", 1000);
+            m_DeleteHistoryEntiresPerSlice = m_configuration.AddXmlValue(m_configuration, "Scheduler.DeleteHistoryEntriesPerSlice", 500);
+            m_MigrateHistoryEnabled = m_configuration.AddXmlValue(m_configuration, "Scheduler.MigrateHistoryEnabled", false);
+            m_MigrateHistorySlice = m_configuration.AddXmlValue(m_configuration, "Scheduler.MigrateHistorySlice", 1000);
             
-            m_MobSecCallbackPhoneNumber = cnfg.AddXmlValue(cnfg, "MobSec.PhoneNumber", "");
-            m_MobSecLoggingEnabled = cnfg.AddXmlValue(cnfg, "MobSec.LogEnable", false);
-            m_MobSecVoiceConnectionTimeout = cnfg.AddXmlValue(cnfg, "MobSec.VoiceConnectionTimeout_s", 60);
-            m_SMSEnabled = cnfg.AddXmlValue(cnfg, "SMS.SMSEnabled", false);
-            m_SMSIsIPModem = cnfg.AddXmlValue(cnfg, "SMS.IsIPModem", true);
-            m_SMSRS232Port = cnfg.AddXmlValue(cnfg, "SMS.RS232Port", "");
-            m_SMSModemIPAddress = cnfg.AddXmlValue(cnfg, "SMS.ModemIPAddress", "");
-            m_SMSModemIPPort = cnfg.AddXmlValue(cnfg, "SMS.ModemIPPort", 10001);
-            m_SMSLoggingEnabled = cnfg.AddXmlValue(cnfg, "SMS.SMSLoggingEnabled", false);
-            m_SMSCountryCode = cnfg.AddXmlValue(cnfg, "SMS.CountryCode", "+49");
+            m_MobSecCallbackPhoneNumber = m_configuration.AddXmlValue(m_configuration, "MobSec.PhoneNumber", "");
+            m_MobSecLoggingEnabled = m_configuration.AddXmlValue(m_configuration, "MobSec.LogEnable", false);
+            m_MobSecVoiceConnectionTimeout = m_configuration.AddXmlValue(m_configuration, "MobSec.VoiceConnectionTimeout_s", 60);
+            m_SMSEnabled = m_configuration.AddXmlValue(m_configuration, "SMS.SMSEnabled", false);
+            m_SMSIsIPModem = m_configuration.AddXmlValue(m_configuration, "SMS.IsIPModem", true);
+            m_SMSRS232Port = m_configuration.AddXmlValue(m_configuration, "SMS.RS232Port", "");
+            m_SMSModemIPAddress = m_configuration.AddXmlValue(m_configuration, "SMS.ModemIPAddress", "");
+            m_SMSModemIPPort = m_configuration.AddXmlValue(m_configuration, "SMS.ModemIPPort", 10001);
+            m_SMSLoggingEnabled = m_configuration.AddXmlValue(m_configuration, "SMS.SMSLoggingEnabled", false);
+            m_SMSCountryCode = m_configuration.AddXmlValue(m_configuration, "SMS.CountryCode", "+49");
 
-            cnfg.VerifyFileValues();
+            m_configuration.VerifyFileValues();
         }
 
         //--------------------------------//

@@ -120,10 +120,10 @@ public sealed class Trace : ILogger
             lock (m_syncro)
             {
                 // Erstelle den Datetime-String
-                string str_time = GetTime().ToString(DATETIME_PATTERN);
+                string timeText = GetTime().ToString(DATETIME_PATTERN);
 
                 // Aussspeiben in das Debugwindow
-                System.Diagnostics.Trace.WriteLine(String.Format("{0} {1}", str_time, message));
+                System.Diagnostics.Trace.WriteLine(String.Format("{0} {1}", timeText, message));
 
                 // Pruefe ob das Archiv noetig ist
                 CheckForArchive(logger);
@@ -139,7 +139,7 @@ public sealed class Trace : ILogger
                 // Schreibe in die Datei
                 using (StreamWriter sw = new StreamWriter(GetLogFileName(logger), true))
                 {
-                    sw.WriteLine(String.Format("{0} {1} : {2}", str_time, logger, message));
+                    sw.WriteLine(String.Format("{0} {1} : {2}", timeText, logger, message));
                     sw.Close();
                 }
                 // error and info should use different loggers
@@ -159,7 +159,7 @@ public sealed class Trace : ILogger
                     // Schreibe Fehler auch in Log
                     using (StreamWriter sw = new StreamWriter(GetLogFileName(Kind.Info), true))
                     {
-                        sw.WriteLine(String.Format("{0} {1} : {2}", str_time, Kind.Error, message));
+                        sw.WriteLine(String.Format("{0} {1} : {2}", timeText, Kind.Error, message));
                         sw.Close();
                     }
                 }
