@@ -22,7 +22,7 @@ namespace InstallShieldUpdateProductCode
                 return 1;
 
             }
-            List<String> allLines = new List<string>((String[])File.ReadAllLines(pathIssFile));
+            List<String> allLines = new List<string>(File.ReadAllLines(pathIssFile));
             int productCodeIndex = allLines.FindIndex(x => x.Contains("ProductCode") && x.Contains("{"));
             if (productCodeIndex >= 0)
             {
