@@ -253,8 +253,6 @@ namespace HTS62_Programming_Tool.Network
 
         private void SetKeepAlive(TcpClient tcpclient)
         {
-            int SIO_KEEPALIVE_VALS = unchecked((int)0x98000004);
-
             // Prepare KeepAlive variables.
             Byte[] Input = BitConverter.GetBytes(1);
 
@@ -279,7 +277,7 @@ namespace HTS62_Programming_Tool.Network
             Interval.CopyTo(Output, Offset);
 
             // Activate Sockect KeepAlive, as Described above.
-            tcpclient.Client.IOControl(SIO_KEEPALIVE_VALS, Output, null);
+            tcpclient.Client.IOControl(IOControlCode.KeepAliveValues, Output, null);
         }
 
         /// <summary>
