@@ -26,7 +26,8 @@ namespace RALVONOCore.DB
                     conn.Open();
 
                     //retrieve GUID in CLITranslator
-                    SqlCommand cmd1 = new SqlCommand("SELECT * FROM [dbo].[CLITranslator] WHERE Origin = 1 AND CLI = '" + GetDBFormattedCLI(CLI) + "'", conn);
+                    SqlCommand cmd1 = new SqlCommand("SELECT * FROM [dbo].[CLITranslator] WHERE Origin = 1 AND CLI = @cli", conn);
+                    cmd1.Parameters.AddWithValue("@cli", GetDBFormattedCLI(CLI));
                     SqlDataReader rd1 = cmd1.ExecuteReader();
                     List<Guid> cliIDs = new List<Guid>();
                     while (rd1.Read())
@@ -38,7 +39,8 @@ namespace RALVONOCore.DB
                     //retrieve subscribers 
                     foreach (Guid cliId in cliIDs)
                     {
-                        SqlCommand cmd2 = new SqlCommand("SELECT ID FROM [dbo].[SubscriberCore] WHERE (Phone3 = '" + cliId + "') AND Change = 'I'", conn);
+                        SqlCommand cmd2 = new SqlCommand("SELECT ID FROM [dbo].[SubscriberCore] WHERE (Phone3 = @cliId) AND Change = 'I'", conn);
+                        cmd2.Parameters.AddWithValue("@cliId", cliId);
                         object scalar = cmd2.ExecuteScalar();
                         if (scalar is Guid)
                             res.Add((Guid)scalar);
@@ -69,7 +71,8 @@ namespace RALVONOCore.DB
                     conn.Open();
 
                     //retrieve GUID in CLITranslator
-                    SqlCommand cmd1 = new SqlCommand("SELECT * FROM [dbo].[CLITranslator] WHERE Origin = 1 AND CLI = '" + GetDBFormattedCLI(CLI) + "'", conn);
+                    SqlCommand cmd1 = new SqlCommand("SELECT * FROM [dbo].[CLITranslator] WHERE Origin = 1 AND CLI = @cli", conn);
+                    cmd1.Parameters.AddWithValue("@cli", GetDBFormattedCLI(CLI));
                     SqlDataReader rd1 = cmd1.ExecuteReader();
                     List<Guid> cliIDs = new List<Guid>();
                     while (rd1.Read())
@@ -81,7 +84,8 @@ namespace RALVONOCore.DB
                     //retrieve subscribers 
                     foreach (Guid cliId in cliIDs)
                     {
-                        SqlCommand cmd2 = new SqlCommand("SELECT ID FROM [dbo].[SubscriberCore] WHERE (Phone1 = '" + cliId + "' OR Phone2 = '" + cliId + "' OR Phone3 = '" + cliId + "') AND Change = 'I'", conn);
+                        SqlCommand cmd2 = new SqlCommand("SELECT ID FROM [dbo].[SubscriberCore] WHERE (Phone1 = @cliId OR Phone2 = @cliId OR Phone3 = @cliId) AND Change = 'I'", conn);
+                        cmd2.Parameters.AddWithValue("@cliId", cliId);
                         object scalar = cmd2.ExecuteScalar();
                         if (scalar is Guid)
                             res.Add((Guid)scalar);
@@ -112,7 +116,8 @@ namespace RALVONOCore.DB
                     conn.Open();
 
                     //retrieve GUID in CLITranslator
-                    SqlCommand cmd1 = new SqlCommand("SELECT * FROM [dbo].[CLITranslator] WHERE Origin = 2 AND CLI = '" + GetDBFormattedCLI(CLI) + "'", conn);
+                    SqlCommand cmd1 = new SqlCommand("SELECT * FROM [dbo].[CLITranslator] WHERE Origin = 2 AND CLI = @cli", conn);
+                    cmd1.Parameters.AddWithValue("@cli", GetDBFormattedCLI(CLI));
                     SqlDataReader rd1 = cmd1.ExecuteReader();
                     List<Guid> cliIDs = new List<Guid>();
                     while (rd1.Read())
@@ -124,7 +129,8 @@ namespace RALVONOCore.DB
                     //retrieve subscribers 
                     foreach (Guid cliId in cliIDs)
                     {
-                        SqlCommand cmd2 = new SqlCommand("SELECT ID FROM [dbo].[SubscriberAdditionalData] WHERE Content = '{" + cliId.ToString().ToUpper() + "}' AND Change = 'I'", conn);
+                        SqlCommand cmd2 = new SqlCommand("SELECT ID FROM [dbo].[SubscriberAdditionalData] WHERE Content = @content AND Change = 'I'", conn);
+                        cmd2.Parameters.AddWithValue("@content", "{" + cliId.ToString().ToUpper() + "}");
                         object scalar = cmd2.ExecuteScalar();
                         if (scalar is Guid)
                             res.Add((Guid)scalar);
@@ -153,10 +159,10 @@ namespace RALVONOCore.DB
         {
             try
             {
-                string sqdate = "NULL";
+                object sqdate = DBNull.Value;
                 if (fixTime > DateTime.MinValue)
                 {
-                    sqdate = "'" + fixTime.ToString("yyyyMMdd HH:mm:ss", CultureInfo.InvariantCulture) + "'";
+                    sqdate = fixTime.ToString("yyyyMMdd HH:mm:ss", CultureInfo.InvariantCulture);
                 }
 
                 using (SqlConnection conn = new SqlConnection(CTIConfiguration.Instance.ConnectionString))
@@ -164,14 +170,16 @@ namespace RALVONOCore.DB
                     conn.Open();
                     SqlCommand cmd = new SqlCommand(
                         "INSERT INTO MobSecLocationData (" + key + ", Latitude, Longitude, LastGPSFixTime, LastGPSReceivedTime, Speed, BatteryLevel, BeaconLocation) VALUES ("
-                        + "@value, @latitude, @longitude, " + sqdate + ", GETDATE(), @speed, @batteryLevel, @beaconLocationInfo) \n"
-                        + String.Format("DELETE [MobSecLocationData] WHERE LastGPSReceivedTime NOT IN (SELECT TOP {0} LastGPSReceivedTime FROM [MobSecLocationData] WHERE " + key + " = @value ORDER BY LastGPSReceivedTime DESC) AND " + key + " = @value\n", PositionCountToKeep), conn);
+                        + "@value, @latitude, @longitude, @fixTime, GETDATE(), @speed, @batteryLevel, @beaconLocationInfo) \n"
+                        + "DELETE [MobSecLocationData] WHERE LastGPSReceivedTime NOT IN (SELECT TOP (@positionCountToKeep) LastGPSReceivedTime FROM [MobSecLocationData] WHERE " + key + " = @value ORDER BY LastGPSReceivedTime DESC) AND " + key + " = @value\n", conn);
                     cmd.Parameters.AddWithValue("@value", value ?? string.Empty);
                     cmd.Parameters.AddWithValue("@latitude", latitude ?? string.Empty);
                     cmd.Parameters.AddWithValue("@longitude", longitude ?? string.Empty);
+                    cmd.Parameters.AddWithValue("@fixTime", sqdate);
                     cmd.Parameters.AddWithValue("@speed", speed);
                     cmd.Parameters.AddWithValue("@batteryLevel", batteryLevel ?? string.Empty);
                     cmd.Parameters.AddWithValue("@beaconLocationInfo", beaconLocationInfo ?? string.Empty);
+                    cmd.Parameters.AddWithValue("@positionCountToKeep", (long)PositionCountToKeep);
                     cmd.ExecuteScalar();
                 }
             }
@@ -222,8 +230,11 @@ namespace RALVONOCore.DB
                     conn.Open();
 
                     SqlCommand cmd = new SqlCommand(
-                        "SELECT ID FROM HistoryEvents WHERE CONVERT(CHAR(10), DateTimeStamp, 120) = '" + DateTime.Now.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture) + "' AND RelatedSubscriber = '" + subscriberId + "' AND EventCode = " + ((int)E_SYSTEM_EVENT_CODE.LOC_MULTIPLE_LOC).ToString() + " AND ID != '" + callId + "' ",
+                        "SELECT ID FROM HistoryEvents WHERE CONVERT(CHAR(10), DateTimeStamp, 120) = @today AND RelatedSubscriber = @subscriberId AND EventCode = " + ((int)E_SYSTEM_EVENT_CODE.LOC_MULTIPLE_LOC).ToString() + " AND ID != @callId ",
                         conn);
+                    cmd.Parameters.AddWithValue("@today", DateTime.Now.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));
+                    cmd.Parameters.AddWithValue("@subscriberId", subscriberId);
+                    cmd.Parameters.AddWithValue("@callId", callId);
 
                     SqlDataReader r = cmd.ExecuteReader();
 
@@ -235,9 +246,11 @@ namespace RALVONOCore.DB
 
 
                     string eventIds = string.Empty;
+                    List<SqlParameter> eventIdParameters = new List<SqlParameter>();
                     while (r.Read())
                     {
-                        eventIds += "'" + r.GetSqlGuid(r.GetOrdinal("ID")).Value + "',";
+                        eventIds += "@eventId" + eventIdParameters.Count + ",";
+                        eventIdParameters.Add(new SqlParameter("@eventId" + eventIdParameters.Count, r.GetSqlGuid(r.GetOrdinal("ID")).Value));
                     }
                     r.Close();
 
@@ -253,6 +266,7 @@ namespace RALVONOCore.DB
                     sqlcmd += "DELETE FROM [HistoryDetailsReasons] WHERE HDR_HE_ID IN " + eventIds + "\r\n";
 
                     cmd = new SqlCommand(sqlcmd, conn);
+                    cmd.Parameters.AddRange(eventIdParameters.ToArray());
                     cmd.ExecuteScalar();
                 }
             }
@@ -390,8 +404,9 @@ namespace RALVONOCore.DB
                     conn.Open();
 
                     SqlCommand cmd = new SqlCommand(
-                        "SELECT  [MobSecDeviceDriver] FROM [SubscriberCore] WHERE ID='" + subscriberID + "'",
+                        "SELECT  [MobSecDeviceDriver] FROM [SubscriberCore] WHERE ID=@subscriberID",
                         conn);
+                    cmd.Parameters.AddWithValue("@subscriberID", subscriberID);
 
                     res = cmd.ExecuteScalar().ToString();
                 }
@@ -449,8 +464,9 @@ namespace RALVONOCore.DB
                     conn.Open();
 
                     SqlCommand cmd = new SqlCommand(
-                        "SELECT CLI FROM CLITranslator INNER JOIN SubscriberCore ON SubscriberCore.Phone3 = CLITranslator.ID WHERE SubscriberCore.ID = '" + subscriberGUID + "'",
+                        "SELECT CLI FROM CLITranslator INNER JOIN SubscriberCore ON SubscriberCore.Phone3 = CLITranslator.ID WHERE SubscriberCore.ID = @subscriberGUID",
                         conn);
+                    cmd.Parameters.AddWithValue("@subscriberGUID", subscriberGUID);
 
                     res = cmd.ExecuteScalar().ToString();
                 }
@@ -474,8 +490,9 @@ namespace RALVONOCore.DB
                     conn.Open();
 
                     SqlCommand cmd = new SqlCommand(
-                        "SELECT CLI FROM CLITranslator WHERE CLITranslator.ID = '" + cliTranslatorId + "'",
+                        "SELECT CLI FROM CLITranslator WHERE CLITranslator.ID = @cliTranslatorId",
                         conn);
+                    cmd.Parameters.AddWithValue("@cliTranslatorId", cliTranslatorId);
 
                     res = cmd.ExecuteScalar().ToString();
                 }
@@ -500,8 +517,9 @@ namespace RALVONOCore.DB
                     conn.Open();
 
                     SqlCommand cmd = new SqlCommand(
-                        "SELECT ID FROM SubscriberCore WHERE (Phone1 = '" + cliTranslatorId + "' OR Phone2 = '" + cliTranslatorId + "' OR Phone3 = '" + cliTranslatorId + "') AND Change = 'I'",
+                        "SELECT ID FROM SubscriberCore WHERE (Phone1 = @cliTranslatorId OR Phone2 = @cliTranslatorId OR Phone3 = @cliTranslatorId) AND Change = 'I'",
                         conn);
+                    cmd.Parameters.AddWithValue("@cliTranslatorId", cliTranslatorId);
 
                     res = cmd.ExecuteScalar().ToString();//return GUID of the subscriber
                 }
@@ -558,8 +576,9 @@ namespace RALVONOCore.DB
                 {
                     conn.Open();
                     SqlCommand cmd = new SqlCommand(
-                        "SELECT Name, FirstName FROM SubscriberCore WHERE ID = '" + subscriberID + "' AND Change = 'I'",
+                        "SELECT Name, FirstName FROM SubscriberCore WHERE ID = @subscriberID AND Change = 'I'",
                         conn);
+                    cmd.Parameters.AddWithValue("@subscriberID", subscriberID);
                     SqlDataReader queryRes = cmd.ExecuteReader();
                     if (queryRes.Read())
                     {
@@ -590,8 +609,9 @@ namespace RALVONOCore.DB
                 {
                     conn.Open();
                     SqlCommand cmd = new SqlCommand(
-                        "SELECT ID FROM SubscriberCore WHERE Phone3 = '" + cliTranslatorId + "'",
+                        "SELECT ID FROM SubscriberCore WHERE Phone3 = @cliTranslatorId",
                         conn);
+                    cmd.Parameters.AddWithValue("@cliTranslatorId", cliTranslatorId);
                     object queryRes = cmd.ExecuteScalar();
                     return queryRes != DBNull.Value && queryRes != null;
                 }
